@@ -1,0 +1,2839 @@
+using System;
+using System.Diagnostics;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+
+internal partial class Module1
+{
+    [FixedAddressValueType]
+    internal static int exitHandled;
+
+    [FixedAddressValueType]
+    internal static b.Progress.State dxState;
+
+    [FixedAddressValueType]
+    internal static bool appDomainUnloading;
+
+    [FixedAddressValueType]
+    internal static b.Progress.State ecState;
+
+    [FixedAddressValueType]
+    internal static int exitArmed;
+
+    [FixedAddressValueType]
+    internal static b.Progress.State ehState;
+
+    [FixedAddressValueType]
+    internal static b.Progress.State ekState;
+
+    [FixedAddressValueType]
+    internal static uint __exit_list_size_app_domain;
+
+    [FixedAddressValueType]
+    internal static b.j handleSlot;
+
+    [FixedAddressValueType]
+    internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+
+    [FixedAddressValueType]
+    internal unsafe static delegate*<void>* __onexitend_app_domain;
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint _WinMainCRTStartup();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* _getFiberPtrId();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _amsg_exit(int p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void __security_init_cookie();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void Sleep(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ThrowModuleLoadException(String p0, Exception p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ThrowModuleLoadException(String p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void RaiseModuleError();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ThrowNestedModuleLoadException(Exception p0, Exception p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void RegisterUnloadHandler(EventHandler p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _cexit();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void terminate();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* ConstructString(std.ValueWrapper* p0, std.ValueWrapper* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void DestroyString(std.ValueWrapper* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* GetStringChars(std.ValueWrapper* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void delete(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void DeleteArray(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.exception* ConstructException(std.exception* p0, std.exception* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void DestroyException(std.exception* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* GetExceptionMessage(std.exception* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* ConstructString(std.ValueWrapper* p0, sbyte* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* @new(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int __CxxQueryExceptionSize();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int __CxxDetectRethrow(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _invalid_parameter_noinfo();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.exception* ConstructException(std.exception* p0, sbyte** p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.exception* ConstructException(std.exception* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool StringEquals(std.ValueWrapper* p0, sbyte* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* ConstructString(std.ValueWrapper* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* AssignString(std.ValueWrapper* p0, std.ValueWrapper* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* AssignString(std.ValueWrapper* p0, sbyte* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int fclose(_iobuf* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int ftell(_iobuf* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int rand();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int _fseeki64(_iobuf* p0, long p1, int p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int play_sample(SAMPLE* p0, int p1, int p2, int p3, int p4);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int memmove_s(void* p0, uint p1, void* p2, uint p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void line(BITMAP* p0, int p1, int p2, int p3, int p4, int p5);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void rect(BITMAP* p0, int p1, int p2, int p3, int p4, int p5);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* __RTtypeid(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int makecol(int p0, int p1, int p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* GetTypeName(type_info* p0, __type_info_node* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int ReleaseMutex(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint wcsrtombs(sbyte* p0, char** p1, uint p2, int* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint WaitForSingleObject(void* p0, uint p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int _purecall();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void logg_destroy_stream(LOGG_Stream* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint GetStringLength(sbyte* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool IntLess(int* p0, int* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool IsStreamGood(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int GetStreamFlags(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int StreamWidth(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int StreamWidth(std.ios_base* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void rectfill(BITMAP* p0, int p1, int p2, int p3, int p4, int p5);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void draw_sprite(BITMAP* p0, BITMAP* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void draw_trans_sprite(BITMAP* p0, BITMAP* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void DestroyInputFile(std.ac* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void DestroyOutputFile(std.ad* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void SetStreamState(std.aa* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.z* GetStreamBuffer(std.aa* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ab* ConstructLocale(std.ab* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.w* ReadValue(std.w* p0, int* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.w* ReadValue(std.w* p0, float* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ac* ConstructInputFile(std.ac* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void OpenInputFile(std.ac* p0, sbyte* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void CloseInputFile(std.ac* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ad* ConstructOutputFile(std.ad* p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void OpenOutputFile(std.ad* p0, sbyte* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int PutChar(std.z* p0, sbyte p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void LockBuffer(std.z* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void UnlockBuffer(std.z* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ab* GetLocale(std.aa* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void DestroyLocale(std.ab* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int WriteChars(std.z* p0, sbyte* p1, int p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte GetFillChar(std.aa* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void SwapStrings(std.ValueWrapper* p0, std.ValueWrapper* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern long _time64(long* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int CloseHandle(void* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern BITMAP* load_bitmap(sbyte* p0, RGB* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void vsync();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int set_gfx_mode(int p0, int p1, int p2, int p3, int p4);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* CreateMutexA(_SECURITY_ATTRIBUTES* p0, int p1, sbyte* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int install_sound(int p0, int p1, sbyte* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern DATAFILE* load_datafile(sbyte* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int set_display_switch_mode(int p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void stretch_blit(BITMAP* p0, BITMAP* p1, int p2, int p3, int p4, int p5, int p6, int p7, int p8, int p9);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int install_mouse();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern LOGG_Stream* logg_get_stream(sbyte* p0, int p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void srand(uint p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void blit(BITMAP* p0, BITMAP* p1, int p2, int p3, int p4, int p5, int p6, int p7);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void clear_bitmap(BITMAP* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int TranslateMessage(tagMSG* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void unload_datafile(DATAFILE* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int logg_update_stream(LOGG_Stream* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int uvszprintf(sbyte* p0, int p1, sbyte* p2, sbyte* p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint timeGetTime();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int PeekMessageA(tagMSG* p0, void* p1, uint p2, uint p3, uint p4);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int* _errno();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int atoi(sbyte* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void destroy_bitmap(BITMAP* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern _iobuf* __iob_func();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int PostMessageA(void* p0, uint p1, uint p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int DispatchMessageA(tagMSG* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern BITMAP* create_bitmap(int p0, int p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern double ceil(double p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void set_color_depth(int p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int install_timer();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int install_keyboard();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern bool IsUncaught();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* ConcatStrings(std.ValueWrapper* p0, std.ValueWrapper* p1, sbyte* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.ValueWrapper* ConcatStrings(std.ValueWrapper* p0, std.ValueWrapper* p1, std.ValueWrapper* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool StringEquals(std.ValueWrapper* p0, std.ValueWrapper* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int _WinMain(void* p0, void* p1, void* p2, sbyte* p3, int p4);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int install_joystick(int p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void set_trans_blender(int p0, int p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void destroy_font(FONT* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern FONT* load_font(sbyte* p0, RGB* p1, void* p2);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool IsStreamFailed(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool IsStreamAtEnd(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int ReadChar(std.w* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.w* ReadStringValue(std.w* p0, std.ValueWrapper* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern std.w* ReadCharBuffer(std.w* p0, sbyte* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int poll_joystick();
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool StringNotEquals(std.ValueWrapper* p0, sbyte* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void draw_sprite_v_flip(BITMAP* p0, BITMAP* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void draw_sprite_h_flip(BITMAP* p0, BITMAP* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void draw_sprite_vh_flip(BITMAP* p0, BITMAP* p1, int p2, int p3);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe static extern bool StringNotEquals(std.ValueWrapper* p0, std.ValueWrapper* p1);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* StreamAsPointer(std.ios_base* p0);
+
+    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern BITMAP* load_bmp(sbyte* p0, RGB* p1);
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool ShouldSkipShutdown()
+    {
+        // Shutdown is skipped when the native entry reason is unknown (all bits set), when another
+        // initialisation reason is pending, or when the reason is anything other than 0 or 1.
+        if (__native_dllmain_reason == uint.MaxValue)
+        {
+            return true;
+        }
+
+        if (__native_vcclrit_reason != uint.MaxValue)
+        {
+            return true;
+        }
+
+        if (__native_dllmain_reason != 1u && __native_dllmain_reason != 0u)
+        {
+            return true;
+        }
+
+        return false;
+    }
+
+    internal unsafe static int IgnoreCookie(void* cookie)
+    {
+        GC.KeepAlive(int.MaxValue);
+        return 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsNativeShutdownPending()
+    {
+        if (vr() && !exitInProgress)
+        {
+            return true;
+        }
+
+        if (vs() && !eo && __native_startup_state == __enative_startup_state.__uninitialized)
+        {
+            return true;
+        }
+
+        return false;
+    }
+
+    internal static void ClearExitArmed()
+    {
+        exitArmed = 0;
+    }
+
+    internal static void ClearExitHandled()
+    {
+        exitHandled = 0;
+    }
+
+    internal static void ClearAppDomainUnloading()
+    {
+        appDomainUnloading = false;
+    }
+
+    internal static void ResetEhState()
+    {
+        ehState = b.Progress.State.NoData;
+    }
+
+    internal static void ResetEcState()
+    {
+        ecState = b.Progress.State.NoData;
+    }
+
+    internal static void ResetEkState()
+    {
+        ekState = b.Progress.State.NoData;
+    }
+
+    internal static void ResetDxState()
+    {
+        dxState = b.Progress.State.NoData;
+    }
+
+    internal unsafe static void FailOnDefaultDomainInit(b.LanguageSupport* this_)
+    {
+        SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        vu();
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static void FailOnUnloadRegistration(b.LanguageSupport* this_)
+    {
+        SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load during registration for the unload events.\n");
+        RegisterUnloadHandler(OnDomainUnload);
+    }
+
+    internal static void RunAppExitCallback()
+    {
+        _app_exit_callback();
+    }
+
+    /// <summary>
+    /// Runs the exit callbacks, then, only if native startup was completed here, calls _cexit and
+    /// marks startup uninitialised so it is not torn down twice.
+    /// </summary>
+    internal unsafe static int OnProcessExit(void* cookie)
+    {
+        _exit_callback();
+        exitInProgress = false;
+        if (es)
+        {
+            _cexit();
+            __native_startup_state = __enative_startup_state.__uninitialized;
+            es = false;
+        }
+
+        eo = false;
+        return 0;
+    }
+
+    /// <summary>
+    /// Runs when the application domain unloads and may run in a constrained region.
+    /// Interlocked.Exchange makes the body run at most once, even if unload is raised more than
+    /// once.
+    /// </summary>
+    [PrePrepareMethod]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal static void OnDomainUnload(object source, EventArgs arguments)
+    {
+        if (exitArmed != 0 && Interlocked.Exchange(ref exitHandled, 1) == 0)
+        {
+            // The decrement counts down the modules that registered. Only the caller that brings
+            // it to zero runs the final native teardown, after its own exit callbacks.
+            bool flag = Interlocked.Decrement(ref ep) == 0;
+            _app_exit_callback();
+            if (flag)
+            {
+                wl();
+            }
+        }
+    }
+
+    [DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal unsafe static void CleanupAfterFailure(b.LanguageSupport* this_, Exception innerException)
+    {
+        try
+        {
+            bool flag = Interlocked.Decrement(ref ep) == 0;
+            RunAppExitCallback();
+            if (flag)
+            {
+                wl();
+            }
+        }
+        catch (Exception ex)
+        {
+            Exception t = ex;
+            ThrowNestedModuleLoadException(innerException, t);
+        }
+        catch
+        {
+            ThrowNestedModuleLoadException(innerException, null);
+        }
+    }
+
+    /// <summary>
+    /// The message stored in the handle before each step is the text used if that step throws.
+    /// </summary>
+    [DebuggerStepThrough]
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    internal unsafe static void RegisterCppModule(b.LanguageSupport* this_)
+    {
+        bool flag = false;
+        RuntimeHelpers.PrepareConstrainedRegions();
+        try
+        {
+            SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load.\n");
+            RuntimeHelpers.PrepareConstrainedRegions();
+            try
+            {
+            }
+            finally
+            {
+                Interlocked.Increment(ref ep);
+                flag = true;
+            }
+
+            wi(this_);
+        }
+        catch (Exception ex)
+        {
+            Exception innerException = ex;
+            if (flag)
+            {
+                // Undoes the registration before reporting the error so the module counter stays
+                // balanced. A failure inside cleanup is reported as a nested error with the
+                // original exception.
+                CleanupAfterFailure(this_, innerException);
+            }
+
+            ThrowModuleLoadException(GetGcHandleTarget((NativeCookie*)this_), innerException);
+        }
+        catch
+        {
+            if (flag)
+            {
+                CleanupAfterFailure(this_, null);
+            }
+
+            ThrowModuleLoadException(GetGcHandleTarget((NativeCookie*)this_), null);
+        }
+    }
+
+    internal unsafe static b.LanguageSupport* AllocHandleStorage(b.LanguageSupport* this_)
+    {
+        AllocGcHandle((NativeCookie*)this_);
+        return this_;
+    }
+
+    internal unsafe static void FreeHandleStorage(b.LanguageSupport* this_)
+    {
+        FreeGcHandle((NativeCookie*)this_);
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static NativeCookie* AllocGcHandle(NativeCookie* this_)
+    {
+        // The GC handle is stored in a 32-bit slot, which assumes a 32-bit process. A target of
+        // null leaves the handle empty until a message is set.
+        IntPtr value = (IntPtr)GCHandle.Alloc(null);
+        *(int*)this_ = (int)value.ToPointer();
+        return this_;
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static void FreeGcHandle(NativeCookie* this_)
+    {
+        // Frees the handle and zeroes the slot. Any later use of the slot before a new
+        // AllocGcHandle fails.
+        IntPtr intPtr = new IntPtr(*(int*)this_);
+        GCHandle gCHandle = (GCHandle)intPtr;
+        gCHandle.Free();
+        *(int*)this_ = 0;
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static NativeCookie* SetGcHandleTarget(NativeCookie* this_, String newValue)
+    {
+        IntPtr intPtr = new IntPtr(*(int*)this_);
+        GCHandle gCHandle = (GCHandle)intPtr;
+        gCHandle.Target = newValue;
+        return this_;
+    }
+
+    internal unsafe static String GetGcHandleTarget(NativeCookie* this_)
+    {
+        IntPtr intPtr = new IntPtr(*(int*)this_);
+        GCHandle gCHandle = (GCHandle)intPtr;
+        return (String)gCHandle.Target;
+    }
+
+    internal unsafe static void RegisterAtexitCallback()
+    {
+        _atexit_m_appdomain(&wz);
+    }
+
+    [DebuggerStepThrough]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool EnsureAtexitInitialized()
+    {
+        if (!wx())
+        {
+            ww();
+        }
+
+        return wx();
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static int _initatexit_m()
+    {
+        bool flag = true;
+        int result = 0;
+        if (EnsureAtexitInitialized() == flag)
+        {
+            // 128 bytes hold 32 function pointers of 4 bytes each, which matches the stored size
+            // of 32. Begin and end start equal, so the list is empty.
+            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            ez = (delegate*<void>*)intPtr.ToPointer();
+            fa = ez;
+            ey = 32u;
+            result = 1;
+        }
+
+        return result;
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static int _initatexit_app_domain()
+    {
+        bool flag = true;
+        int result = 1;
+        if (EnsureAtexitInitialized() == flag)
+        {
+            // This sets up a separate 32-entry exit list for the application domain. It reports 1
+            // even when initialisation does not take place.
+            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            __onexitbegin_app_domain = (delegate*<void>*)intPtr.ToPointer();
+            __onexitend_app_domain = __onexitbegin_app_domain;
+            __exit_list_size_app_domain = 32u;
+        }
+
+        return result;
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static ValueType GetHandleValue(b.j* this_)
+    {
+        // A zero slot means no handle and returns null instead of a handle to nothing.
+        uint num = (uint)(*(int*)this_);
+        if (num != 0)
+        {
+            IntPtr value = new IntPtr(num);
+            return (ValueType)GCHandle.FromIntPtr(value);
+        }
+
+        return null;
+    }
+
+    [DebuggerStepThrough]
+    internal static ModuleHandle GetThisModuleHandle()
+    {
+        return typeof(b.ThisModule).Module.ModuleHandle;
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+    {
+        // The function pointer value is treated as a metadata token and resolved against this
+        // module to an entry address.
+        IntPtr functionPointer = GetThisModuleHandle().ResolveMethodHandle((int)(void*)methodToken).GetFunctionPointer();
+        return (delegate*<void*>)functionPointer.ToPointer();
+    }
+
+    internal unsafe static sbyte* GetLogicErrorMessage(std.logic_error* this_)
+    {
+        return GetStringChars((std.ValueWrapper*)((byte*)this_ + 12));
+    }
+
+    /// <summary>
+    /// The status is the int at offset 84. ShooterPlayer bounds treat status 2 as having no bounds.
+    /// </summary>
+    internal unsafe static EntityStatus GetEntityStatus(Entity* this_)
+    {
+        return (EntityStatus)(*(int*)((byte*)this_ + 84));
+    }
+
+    internal unsafe static void EntityNoOpA(Entity* this_)
+    {
+    }
+
+    internal unsafe static void EntityNoOpB(Entity* this_)
+    {
+    }
+
+    internal unsafe static void ReleaseBulletEntity(BulletEntity* this_)
+    {
+        abu((Entity*)this_);
+    }
+
+    /// <summary>
+    /// The list holds begin at 4, end at 8 and capacity end at 12. The count is (end − begin) / 12
+    /// for 12-byte entries, so 60 bytes in use gives 5. A null begin means an empty list and a
+    /// count of 0.
+    /// </summary>
+    internal unsafe static uint GetTouchEntryCount(std.bb* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 12;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static TouchEntry* GetTouchEntryAt(std.bb* this_, uint _Pos)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        // An out-of-range index or an empty list reports through the CRT invalid-parameter
+        // handler. If that handler returns, the computed pointer is still handed back, so callers
+        // must keep _Pos below the count.
+        if (num == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)num) / 12))
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        return (TouchEntry*)((int)(_Pos * 12) + *(int*)((byte*)this_ + 4));
+    }
+
+    internal unsafe static uint GetLinkCount(std.bc* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static void DeallocateTouchEntries(std.ByteBlock* this_, TouchEntry* _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    internal unsafe static void delete(void* this_, void* __unnamed001)
+    {
+    }
+
+    internal unsafe static int UpdateEnemyEntity(EnemyEntity* this_, float deltaTime, float deltaScroll)
+    {
+        return aca((Entity*)this_, deltaTime, deltaScroll);
+    }
+
+    /// <summary>
+    /// A null file returns -1 without calling _fseeki64, the same value a failed seek returns, so
+    /// callers need only one error check.
+    /// </summary>
+    internal unsafe static int SeekFileSafe(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static Entity* CreateShipCurvePathEnemy(float x, float y, int param1, int param2, int param3, int param4)
+    {
+        // Each enemy type is allocated as 120 raw bytes and then built in place. A failed
+        // allocation returns null instead of throwing.
+        ShipCurvePathEnemy* ptr = (ShipCurvePathEnemy*)@new(120u);
+        bool flag = false;
+        ShipCurvePathEnemy* result;
+        try
+        {
+            if (ptr != null)
+            {
+                result = zb(ptr, x, y, param1, param2, param3, param4);
+            }
+            else
+            {
+                result = null;
+            }
+
+            // The flag is set only after the constructor returns. If the constructor throws, the
+            // finally block frees the raw block so it does not leak, and the exception keeps
+            // going.
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr);
+            }
+        }
+
+        return (Entity*)result;
+    }
+
+    internal unsafe static void RegisterExitCallbackA()
+    {
+        _atexit_m(&za);
+    }
+
+    internal unsafe static void ReleaseEnemyEntity(EnemyEntity* this_)
+    {
+        abu((Entity*)this_);
+    }
+
+    internal unsafe static Entity* CreateMeteorEnemy(float x, float y, int param1, int param2, int param3, int param4)
+    {
+        MeteorEnemy* ptr = (MeteorEnemy*)@new(120u);
+        bool flag = false;
+        MeteorEnemy* result;
+        try
+        {
+            if (ptr != null)
+            {
+                result = zl(ptr, x, y, param1, param2, param3, param4);
+            }
+            else
+            {
+                result = null;
+            }
+
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr);
+            }
+        }
+
+        return (Entity*)result;
+    }
+
+    internal unsafe static void RegisterExitCallbackB()
+    {
+        _atexit_m(&zk);
+    }
+
+    internal unsafe static int UpdateMeteorEnemy(MeteorEnemy* this_, float deltaTime, float deltaScroll)
+    {
+        return aca((Entity*)this_, deltaTime, deltaScroll);
+    }
+
+    internal unsafe static Entity* CreateRedShipEnemy(float x, float y, int param1, int param2, int param3, int param4)
+    {
+        RedShipEnemy* ptr = (RedShipEnemy*)@new(120u);
+        bool flag = false;
+        RedShipEnemy* result;
+        try
+        {
+            if (ptr != null)
+            {
+                result = zu(ptr, x, y, param1, param2, param3, param4);
+            }
+            else
+            {
+                result = null;
+            }
+
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr);
+            }
+        }
+
+        return (Entity*)result;
+    }
+
+    internal unsafe static void RegisterExitCallbackC()
+    {
+        _atexit_m(&zt);
+    }
+
+    internal unsafe static int UpdateRedShipEnemy(RedShipEnemy* this_, float deltaTime, float deltaScroll)
+    {
+        return aca((Entity*)this_, deltaTime, deltaScroll);
+    }
+
+    internal unsafe static Entity* CreateMetalRingEnemy(float x, float y, int param1, int param2, int param3, int param4)
+    {
+        MetalRingEnemy* ptr = (MetalRingEnemy*)@new(120u);
+        bool flag = false;
+        MetalRingEnemy* result;
+        try
+        {
+            if (ptr != null)
+            {
+                result = aad(ptr, x, y, param1, param2, param3, param4);
+            }
+            else
+            {
+                result = null;
+            }
+
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr);
+            }
+        }
+
+        return (Entity*)result;
+    }
+
+    internal unsafe static void RegisterExitCallbackD()
+    {
+        _atexit_m(&aac);
+    }
+
+    internal unsafe static int UpdateMetalRingEnemy(MetalRingEnemy* this_, float deltaTime, float deltaScroll)
+    {
+        return aca((Entity*)this_, deltaTime, deltaScroll);
+    }
+
+    internal unsafe static uint GetEnemyCreationCount(std.bk* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            // Enemy creation entries are 32 bytes, hence the shift by 5. A 96-byte span holds 3
+            // entries.
+            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 5;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static EnemyCreationEntry* GetEnemyCreationAt(std.bk* this_, uint _Pos)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)num >> 5))
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        return (EnemyCreationEntry*)((int)(_Pos * 32) + *(int*)((byte*)this_ + 4));
+    }
+
+    internal unsafe static void ReleaseEnemyCreationEntry(EnemyCreationEntry* this_)
+    {
+        DestroyString((std.ValueWrapper*)this_);
+    }
+
+    /// <summary>
+    /// Destroys the string at the head of every 32-byte entry before freeing the block. It then
+    /// zeroes all three pointers so the list is empty and can be reused or cleared again.
+    /// </summary>
+    internal unsafe static void ClearEnemyCreationList(std.bk* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            EnemyCreationEntry* ptr = (EnemyCreationEntry*)*(int*)((byte*)this_ + 8);
+            for (EnemyCreationEntry* ptr2 = (EnemyCreationEntry*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
+            {
+                DestroyString((std.ValueWrapper*)ptr2);
+            }
+
+            delete((void*)*(int*)((byte*)this_ + 4));
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    internal unsafe static uint GetSpriteListCount(std.bl* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+        }
+
+        return (uint)num2;
+    }
+
+    /// <summary>
+    /// Writes the same pointer into _Count consecutive 4-byte slots and returns the slot just past
+    /// them. A count of 0 writes nothing and returns _Ptr.
+    /// </summary>
+    internal unsafe static Sprite** FillSpritePointers(std.bl* this_, Sprite** _Ptr, uint _Count, Sprite** _Val)
+    {
+        Sprite** result = _Ptr;
+        for (uint num = _Count; num > 0; num--)
+        {
+            *(int*)result = *(int*)_Val;
+            result = (Sprite**)((byte*)result + 4);
+        }
+
+        return (Sprite**)((int)(_Count * 4) + (byte*)_Ptr);
+    }
+
+    internal unsafe static void DestroyEnemyCreationRange(std.bk* this_, EnemyCreationEntry* _First, EnemyCreationEntry* _Last)
+    {
+        for (EnemyCreationEntry* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (EnemyCreationEntry*)((byte*)ptr + 32))
+        {
+            DestroyString((std.ValueWrapper*)ptr);
+        }
+    }
+
+    internal unsafe static void DeallocateEnemyCreations(std.MemoryBlock* this_, EnemyCreationEntry* _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    internal unsafe static void DeallocateSpritePointers(std.NodeRef* this_, Sprite** _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    /// <summary>
+    /// Copies entries forward by adding a fixed byte offset to each source entry. The string goes
+    /// through AssignString, and the int at +28 is copied directly. The destination entries must
+    /// already be constructed.
+    /// </summary>
+    internal unsafe static EnemyCreationEntry* CopyEnemyCreationRange(EnemyCreationEntry* _First, EnemyCreationEntry* _Last, EnemyCreationEntry* _Dest)
+    {
+        // The return value is the end of the written range: _Dest + count·32. For 4 entries that
+        // is _Dest + 128.
+        EnemyCreationEntry* ptr = (EnemyCreationEntry*)(((byte*)_Last - (byte*)_First >> 5) * 32 + (byte*)_Dest);
+        int offset = (int)((byte*)_Dest - (byte*)_First);
+        for (EnemyCreationEntry* ptr2 = _First; (IntPtr)ptr2 != (IntPtr)_Last; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
+        {
+            AssignString((std.ValueWrapper*)((byte*)ptr2 + offset), (std.ValueWrapper*)ptr2);
+            *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
+        }
+
+        return ptr;
+    }
+
+    /// <summary>
+    /// Copies from the last entry down to the first, so a destination that overlaps the source
+    /// further right is not overwritten before it is read.
+    /// </summary>
+    internal unsafe static EnemyCreationEntry* CopyEnemyCreationRangeBack(EnemyCreationEntry* _First, EnemyCreationEntry* _Last, EnemyCreationEntry* _Dest)
+    {
+        EnemyCreationEntry* ptr = (EnemyCreationEntry*)((byte*)_Dest - ((byte*)_Last - (byte*)_First >> 5) * 32);
+        int offset = (int)((byte*)_Dest - (byte*)_Last);
+        EnemyCreationEntry* ptr2 = _Last;
+        while ((IntPtr)ptr2 != (IntPtr)_First)
+        {
+            ptr2 = (EnemyCreationEntry*)((byte*)ptr2 - 32);
+            AssignString((std.ValueWrapper*)((byte*)ptr2 + offset), (std.ValueWrapper*)ptr2);
+            *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
+        }
+
+        return ptr;
+    }
+
+    internal unsafe static Sprite** MoveSpriteRangeLeft(std.bl* this_, Sprite** _First, Sprite** _Last, Sprite** _Ptr)
+    {
+        // Pointer ranges are moved with memmove_s, which keeps overlapping ranges correct. The
+        // returned pointer is _Ptr plus the byte count, the first slot after the moved block.
+        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = (int)num * 4;
+        Sprite** result = (Sprite**)(num2 + (byte*)_Ptr);
+        if (num > 0)
+        {
+            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Returns the start of the moved block, which sits just below _Dest. This matches a move
+    /// toward higher addresses.
+    /// </summary>
+    internal unsafe static Sprite** MoveSpriteRangeRight(Sprite** _First, Sprite** _Last, Sprite** _Dest)
+    {
+        int num = (int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = num * 4;
+        Sprite** ptr = (Sprite**)((byte*)_Dest - num2);
+        if (num > 0)
+        {
+            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return ptr;
+    }
+
+    internal unsafe static int SeekFileSafeAlt(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static void ResetEntityCounter(Entity* this_)
+    {
+        *(int*)((byte*)this_ + 100) = 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool EntityStillActive(Entity* this_, float deltaTime, float deltaScroll)
+    {
+        return true;
+    }
+
+    internal unsafe static void OnEntityCollision(Entity* this_, Entity* other)
+    {
+    }
+
+    /// <summary>
+    /// Subtracts straight from the health at offset 68 with no floor, so health can go negative.
+    /// Callers must test for ≤ 0, not for == 0.
+    /// </summary>
+    internal unsafe static void ReduceEntityHealth(Entity* this_, float amount)
+    {
+        *(float*)((byte*)this_ + 68) = (float)((double)(*(float*)((byte*)this_ + 68)) - (double)amount);
+    }
+
+    internal unsafe static void PlayEntitySound(Entity* this_)
+    {
+        // The sound index at offset 88 picks a 16-byte datafile entry whose first field is the
+        // SAMPLE pointer. In Allegro's play_sample the arguments are volume 168, centre pan 128,
+        // normal speed 1000 and no loop.
+        play_sample((SAMPLE*)*(int*)(*(int*)((byte*)this_ + 88) * 16 + (byte*)SoundData), 168, 128, 1000, 0);
+    }
+
+    internal unsafe static void ClearEntityList(std.bc* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            delete((void*)num);
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    internal unsafe static Entity** FillEntityPointers(std.bc* this_, Entity** _Ptr, uint _Count, Entity** _Val)
+    {
+        Entity** result = _Ptr;
+        for (uint num = _Count; num > 0; num--)
+        {
+            *(int*)result = *(int*)_Val;
+            result = (Entity**)((byte*)result + 4);
+        }
+
+        return (Entity**)((int)(_Count * 4) + (byte*)_Ptr);
+    }
+
+    internal unsafe static void ReleaseEntityBuffer(std.BranchMarker* this_, Entity** _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    internal unsafe static Entity** MoveEntityRangeLeft(std.bc* this_, Entity** _First, Entity** _Last, Entity** _Ptr)
+    {
+        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = (int)num * 4;
+        Entity** result = (Entity**)(num2 + (byte*)_Ptr);
+        if (num > 0)
+        {
+            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return result;
+    }
+
+    internal unsafe static Entity** MoveEntityRangeRight(Entity** _First, Entity** _Last, Entity** _Dest)
+    {
+        int num = (int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = num * 4;
+        Entity** ptr = (Entity**)((byte*)_Dest - num2);
+        if (num > 0)
+        {
+            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return ptr;
+    }
+
+    internal unsafe static int SeekFileSafeB(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static int SeekFileSafeC(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static void DrawGameEngine(GameEngine* this_, BITMAP* dst)
+    {
+    }
+
+    internal unsafe static int LoadGameEngineFile(GameEngine* this_, std.ValueWrapper* fileName)
+    {
+        DestroyString(fileName);
+        return 0;
+    }
+
+    internal unsafe static void UpdateGameEngine(GameEngine* this_)
+    {
+    }
+
+    internal unsafe static float GetEngineScrollMax(GameEngine* this_)
+    {
+        return *(float*)((byte*)this_ + 36);
+    }
+
+    internal unsafe static float GetEngineScrollMin(GameEngine* this_)
+    {
+        return *(float*)((byte*)this_ + 32);
+    }
+
+    internal unsafe static float GetEngineScroll(GameEngine* this_)
+    {
+        return *(float*)((byte*)this_ + 20);
+    }
+
+    /// <summary>
+    /// Adds to the scroll at offset 20, then clamps it between the lower bound at 28 and the upper
+    /// bound at 24. With bounds 0..1000, a scroll of 990 plus 25 becomes 1000, and 10 minus 25
+    /// becomes 0.
+    /// </summary>
+    internal unsafe static void AddEngineScroll(GameEngine* this_, float amount)
+    {
+        float num = (float)((double)amount + (double)(*(float*)((byte*)this_ + 20)));
+        *(float*)((byte*)this_ + 20) = num;
+        // The upper clamp runs before the lower one. If the lower bound is ever above the upper
+        // bound, the lower bound wins.
+        if (num > (double)(*(float*)((byte*)this_ + 24)))
+        {
+            *(float*)((byte*)this_ + 20) = *(float*)((byte*)this_ + 24);
+        }
+
+        if ((double)(*(float*)((byte*)this_ + 20)) < (double)(*(float*)((byte*)this_ + 28)))
+        {
+            *(float*)((byte*)this_ + 20) = *(float*)((byte*)this_ + 28);
+        }
+    }
+
+    /// <summary>
+    /// Sets the scroll with no clamping, unlike AddEngineScroll, so callers can place it outside
+    /// the bounds.
+    /// </summary>
+    internal unsafe static void SetEngineScroll(GameEngine* this_, float scrollY)
+    {
+        *(float*)((byte*)this_ + 20) = scrollY;
+    }
+
+    /// <summary>
+    /// The byte at 108 records that the stream at 104 is owned and live. It is destroyed only then,
+    /// and the pointer is zeroed so a second call does nothing.
+    /// </summary>
+    internal unsafe static void StopEngineStream(GameEngine* this_)
+    {
+        if (*((byte*)this_ + 108) != 0)
+        {
+            logg_destroy_stream((LOGG_Stream*)*(int*)((byte*)this_ + 104));
+            *(int*)((byte*)this_ + 104) = 0;
+        }
+
+        *((sbyte*)this_ + 108) = 0;
+    }
+
+    internal unsafe static int SeekFileSafeD(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static int SeekFileSafeE(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static void RegisterExitCallbackE()
+    {
+        _atexit_m(&aeu);
+    }
+
+    internal unsafe static void RegisterExitCallbackF()
+    {
+        _atexit_m(&afm);
+    }
+
+    /// <summary>
+    /// Always empties the table. Bit 0 of the flag also frees the table itself, so a table embedded
+    /// in another object must be destroyed with that bit clear.
+    /// </summary>
+    internal unsafe static void* DestroyCreationTable(CreationTable* this_, uint __unnamed001)
+    {
+        ClearEnemyCreationList((std.bk*)this_);
+        if ((__unnamed001 & 1) != 0)
+        {
+            delete(this_);
+        }
+
+        return this_;
+    }
+
+    /// <summary>
+    /// Destroys the star bitmap only when it is non-null. The pointer is not cleared, so this must
+    /// run once per StarField.
+    /// </summary>
+    internal unsafe static void DestroyStarField(StarField* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 808));
+        if (num != 0)
+        {
+            destroy_bitmap((BITMAP*)num);
+        }
+    }
+
+    /// <summary>
+    /// Draws 100 stars. Each star's x,y floats start at offset 8 with an 8-byte stride, so the
+    /// positions end at 8 + 800 = 808, where the star bitmap pointer is kept.
+    /// </summary>
+    internal unsafe static void DrawStarField(StarField* this_, BITMAP* dst)
+    {
+        StarField* ptr = (StarField*)((byte*)this_ + 812);
+        StarField* ptr2 = (StarField*)((byte*)this_ + 8);
+        for (uint num = 100u; num > 0; num--)
+        {
+            if (*(byte*)ptr != 0)
+            {
+                draw_sprite(dst, (BITMAP*)*(int*)((byte*)this_ + 808), (int)(double)(*(float*)ptr2), (int)(double)(*(float*)((byte*)ptr2 + 4)));
+            }
+            else
+            {
+                // Without the sprite, a star is a filled rectangle from (x,y) to (x+1,y+1), which
+                // is 2×2 pixels in Allegro's inclusive rectfill.
+                rectfill(dst, (int)(double)(*(float*)ptr2), (int)(double)(*(float*)((byte*)ptr2 + 4)), (int)(*(float*)ptr2 + 1.0), (int)(*(float*)((byte*)ptr2 + 4) + 1.0), makecol(35, 0, 133));
+            }
+
+            ptr2 = (StarField*)((byte*)ptr2 + 8);
+        }
+    }
+
+    internal unsafe static int WinMain(void* hInst, void* hPrev, sbyte* Cmd, int nShow)
+    {
+        return _WinMain((void*)no, hInst, hPrev, Cmd, nShow);
+    }
+
+    internal unsafe static void ReleaseCiList(std.ci* this_)
+    {
+        ClearCiList(this_);
+    }
+
+    internal unsafe static uint GetCiCount(std.ci* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 28;
+        }
+
+        return (uint)num2;
+    }
+
+    /// <summary>
+    /// Destroys each 28-byte string before freeing the buffer and zeroing the pointers, so the list
+    /// is empty afterwards.
+    /// </summary>
+    internal unsafe static void ClearCiList(std.ci* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            std.ValueWrapper* ptr = (std.ValueWrapper*)*(int*)((byte*)this_ + 8);
+            for (std.ValueWrapper* ptr2 = (std.ValueWrapper*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (std.ValueWrapper*)((byte*)ptr2 + 28))
+            {
+                DestroyString(ptr2);
+            }
+
+            delete((void*)*(int*)((byte*)this_ + 4));
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    internal unsafe static void DestroyStringRange(std.ci* this_, std.ValueWrapper* _First, std.ValueWrapper* _Last)
+    {
+        for (std.ValueWrapper* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (std.ValueWrapper*)((byte*)ptr + 28))
+        {
+            DestroyString(ptr);
+        }
+    }
+
+    internal unsafe static void DeallocateStrings(std.CellHandle* this_, std.ValueWrapper* _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    /// <summary>
+    /// Walks backward in 28-byte steps and swaps, not copies, each string into place. The source is
+    /// left holding the old destination contents and must still be destroyed or overwritten.
+    /// </summary>
+    internal unsafe static std.ValueWrapper* MoveStringRangeBack(std.ValueWrapper* _First, std.ValueWrapper* _Last, std.ValueWrapper* _Dest)
+    {
+        std.ValueWrapper* ptr = (std.ValueWrapper*)((byte*)_Dest - ((byte*)_Last - (byte*)_First) / 28 * 28);
+        int offset = (int)((byte*)_Dest - (byte*)_Last);
+        std.ValueWrapper* ptr2 = _Last;
+        while ((IntPtr)ptr2 != (IntPtr)_First)
+        {
+            ptr2 = (std.ValueWrapper*)((byte*)ptr2 - 28);
+            SwapStrings((std.ValueWrapper*)((byte*)ptr2 + offset), ptr2);
+        }
+
+        return ptr;
+    }
+
+    /// <summary>
+    /// A null slot is skipped and the flag still marks success. On a throw, the placement delete in
+    /// the finally block does nothing, because that overload is empty.
+    /// </summary>
+    internal unsafe static void ConstructStringAt(std.CellHandle* this_, std.ValueWrapper* _Ptr, std.ValueWrapper* _Val)
+    {
+        std.ValueWrapper* ptr = _Ptr;
+        void* ptr2 = _Ptr;
+        bool flag = false;
+        try
+        {
+            if (_Ptr != null)
+            {
+                ConstructString(_Ptr, _Val);
+            }
+
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr, ptr2);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Moves the displayed health at offset 120 toward the real health at offset 68 by 48 units per
+    /// second, then runs the shared entity update.
+    /// </summary>
+    internal unsafe static int UpdatePlayerEntity(PlayerEntity* this_, float deltaTime, float deltaScroll)
+    {
+        // When the display is above the real value it falls. At deltaTime 0.5 the step is 24, so a
+        // display of 80 over a real 70 lands on 56 and is clamped back to 70.
+        if ((double)(*(float*)((byte*)this_ + 68)) < (double)(*(float*)((byte*)this_ + 120)))
+        {
+            float num = (float)(*(float*)((byte*)this_ + 120) - deltaTime * 48.0);
+            *(float*)((byte*)this_ + 120) = num;
+            // Clamping to the real value stops the display from overshooting and bouncing back on
+            // the next frame.
+            if ((double)num < (double)(*(float*)((byte*)this_ + 68)))
+            {
+                *(float*)((byte*)this_ + 120) = *(float*)((byte*)this_ + 68);
+            }
+        }
+
+        // The rising case mirrors the falling one. Only one of the two branches can change the
+        // value in a frame, because after the first clamp the values are equal.
+        if ((double)(*(float*)((byte*)this_ + 68)) > (double)(*(float*)((byte*)this_ + 120)))
+        {
+            float num2 = (float)(deltaTime * 48.0 + *(float*)((byte*)this_ + 120));
+            *(float*)((byte*)this_ + 120) = num2;
+            if ((double)num2 > (double)(*(float*)((byte*)this_ + 68)))
+            {
+                *(float*)((byte*)this_ + 120) = *(float*)((byte*)this_ + 68);
+            }
+        }
+
+        return aca((Entity*)this_, deltaTime, deltaScroll);
+    }
+
+    internal unsafe static int SeekFileSafeG(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    internal unsafe static void ClearStreamList(std.cu* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            delete((void*)num);
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    /// <summary>
+    /// Stream entries are 8 bytes, hence the shift by 3. 40 bytes in use means 5 entries.
+    /// </summary>
+    internal unsafe static uint GetStreamCount(std.cu* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 3;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static void ClearCvList(std.cv* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            delete((void*)num);
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    internal unsafe static uint GetCvCount(std.cv* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static SubMap** FillSubMapPointers(std.cv* this_, SubMap** _Ptr, uint _Count, SubMap** _Val)
+    {
+        SubMap** result = _Ptr;
+        for (uint num = _Count; num > 0; num--)
+        {
+            *(int*)result = *(int*)_Val;
+            result = (SubMap**)((byte*)result + 4);
+        }
+
+        return (SubMap**)((int)(_Count * 4) + (byte*)_Ptr);
+    }
+
+    internal unsafe static void DeallocateSpeedChanges(std.WideCell* this_, SpeedChange* _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    internal unsafe static void DeallocateSubMapPointers(std.CursorHandle* this_, SubMap** _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    internal unsafe static SubMap** MoveSubMapRangeLeft(std.cv* this_, SubMap** _First, SubMap** _Last, SubMap** _Ptr)
+    {
+        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = (int)num * 4;
+        SubMap** result = (SubMap**)(num2 + (byte*)_Ptr);
+        if (num > 0)
+        {
+            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return result;
+    }
+
+    internal unsafe static SubMap** MoveSubMapRangeRight(SubMap** _First, SubMap** _Last, SubMap** _Dest)
+    {
+        int num = (int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = num * 4;
+        SubMap** ptr = (SubMap**)((byte*)_Dest - num2);
+        if (num > 0)
+        {
+            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return ptr;
+    }
+
+    internal unsafe static int SeekFileSafeF(_iobuf* f, long off, int whence)
+    {
+        if (f == null)
+        {
+            return -1;
+        }
+
+        return _fseeki64(f, off, whence);
+    }
+
+    /// <summary>
+    /// An entity whose status at offset 84 is 2 reports an all-zero box, so it takes no part in
+    /// overlap tests. Every other status uses the shared bounds routine.
+    /// </summary>
+    internal unsafe static BoundingBox* GetShooterBounds(ShooterPlayer* this_, BoundingBox* _result, float scale)
+    {
+        if (*(int*)((byte*)this_ + 84) == 2)
+        {
+            *(float*)_result = 0f;
+            *(float*)((byte*)_result + 4) = 0f;
+            *(float*)((byte*)_result + 8) = 0f;
+            *(float*)((byte*)_result + 12) = 0f;
+            return _result;
+        }
+
+        acc((Entity*)this_, _result, scale);
+        return _result;
+    }
+
+    internal unsafe static void ReleaseSimpleEntity(SimpleEntity* this_)
+    {
+        abu((Entity*)this_);
+    }
+
+    internal unsafe static void SpriteNoOp(Sprite* this_)
+    {
+    }
+
+    internal unsafe static Animation* GetSpriteAnimation(Sprite* this_)
+    {
+        return (Animation*)*(int*)((byte*)this_ + 60);
+    }
+
+    internal unsafe static void RegisterExitCallbackG()
+    {
+        _atexit_m(&aja);
+    }
+
+    internal unsafe static void RegisterExitCallbackH()
+    {
+        _atexit_m(&ajc);
+    }
+
+    internal unsafe static void RegisterExitCallbackI()
+    {
+        _atexit_m(&ajh);
+    }
+
+    internal unsafe static void RegisterExitCallbackJ()
+    {
+        _atexit_m(&ajj);
+    }
+
+    internal unsafe static void RegisterExitCallbackK()
+    {
+        _atexit_m(&ajl);
+    }
+
+    internal unsafe static void RegisterExitCallbackL()
+    {
+        _atexit_m(&ajn);
+    }
+
+    internal unsafe static void RegisterExitCallbackM()
+    {
+        _atexit_m(&ajs);
+    }
+
+    internal unsafe static void RegisterExitCallbackN()
+    {
+        _atexit_m(&aju);
+    }
+
+    internal unsafe static void RegisterExitCallbackO()
+    {
+        _atexit_m(&ajz);
+    }
+
+    internal unsafe static void RegisterExitCallbackP()
+    {
+        _atexit_m(&akb);
+    }
+
+    internal unsafe static void RegisterExitCallbackQ()
+    {
+        _atexit_m(&akg);
+    }
+
+    internal unsafe static void RegisterExitCallbackR()
+    {
+        _atexit_m(&aki);
+    }
+
+    internal unsafe static void RegisterExitCallbackS()
+    {
+        _atexit_m(&akk);
+    }
+
+    internal unsafe static void RegisterExitCallbackT()
+    {
+        _atexit_m(&akm);
+    }
+
+    internal unsafe static void RegisterExitCallbackU()
+    {
+        _atexit_m(&akr);
+    }
+
+    internal unsafe static void RegisterExitCallbackV()
+    {
+        _atexit_m(&akt);
+    }
+
+    internal unsafe static void RegisterExitCallbackW()
+    {
+        _atexit_m(&aky);
+    }
+
+    internal unsafe static void RegisterExitCallbackX()
+    {
+        _atexit_m(&ala);
+    }
+
+    internal unsafe static void RegisterExitCallbackY()
+    {
+        _atexit_m(&alf);
+    }
+
+    internal unsafe static void RegisterExitCallbackZ()
+    {
+        _atexit_m(&alh);
+    }
+
+    internal unsafe static void ReleaseSpriteQueue(std.di* this_)
+    {
+        anm((std.dl*)this_);
+    }
+
+    internal unsafe static void ReleaseAnimFrame(AnimFrame* this_)
+    {
+        DestroyString((std.ValueWrapper*)((byte*)this_ + 20));
+    }
+
+    /// <summary>
+    /// An attached animation takes priority over the plain bitmap list. With no animation, the
+    /// first bitmap is drawn only if it is non-null, and a sprite without a bitmap list draws
+    /// nothing.
+    /// </summary>
+    internal unsafe static void DrawSpriteAt(Sprite* this_, BITMAP* dst, int x, int y)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 36));
+        if (num != 0)
+        {
+            uint num2 = (uint)(*(int*)((byte*)this_ + 60));
+            if (num2 != 0)
+            {
+                aly((Animation*)num2, (std.dj*)num, dst, x, y);
+            }
+            else if (*(int*)GetBitmapSlotAt((std.dj*)num, 0u) != 0)
+            {
+                BITMAP** ptr = GetBitmapSlotAt((std.dj*)*(int*)((byte*)this_ + 36), 0u);
+                draw_sprite(dst, *ptr, x, y);
+            }
+        }
+    }
+
+    internal unsafe static void ReleaseAnimQueueEntry(AnimQueueEntry* this_)
+    {
+        DestroyString((std.ValueWrapper*)this_);
+    }
+
+    /// <summary>
+    /// Relies on each call to the removal routine taking exactly one entry off the queue and
+    /// lowering the count at offset 80. Otherwise the loop never ends.
+    /// </summary>
+    internal unsafe static void ClearSpriteQueue(Sprite* this_)
+    {
+        Sprite* ptr = (Sprite*)((byte*)this_ + 80);
+        while (*(int*)ptr != 0)
+        {
+            ank((std.dl*)((byte*)this_ + 64));
+        }
+    }
+
+    /// <summary>
+    /// Returns the frame at the index stored at offset 52. An empty frame list returns null instead
+    /// of reporting an error.
+    /// </summary>
+    internal unsafe static AnimFrame* GetAnimationFrameAt(Animation* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num == 0 || (*(int*)((byte*)this_ + 8) - (int)num) / 48 == 0)
+        {
+            return null;
+        }
+
+        uint num3 = (uint)(*(int*)((byte*)this_ + 52));
+        int num4 = (*(int*)((byte*)this_ + 8) - (int)num) / 48;
+        // An index at or past the frame count goes to the invalid-parameter handler, so the index
+        // must be reset whenever frames are removed.
+        if (num3 >= (uint)num4)
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        return (AnimFrame*)((int)(num3 * 48) + *(int*)((byte*)this_ + 4));
+    }
+
+    internal unsafe static void ReleaseAnimQueue(std.ae* this_)
+    {
+        ClearAnimFrames(this_);
+    }
+
+    /// <summary>
+    /// Self-assignment is skipped. Otherwise this takes one of three routes: reuse the existing
+    /// frames when they are enough, copy into existing frames and construct the rest when capacity
+    /// allows, or free everything and reallocate.
+    /// </summary>
+    internal unsafe static std.ae* AssignAnimQueue(std.ae* this_, std.ae* _Right)
+    {
+        if ((IntPtr)this_ != (IntPtr)_Right)
+        {
+            uint num = (uint)(*(int*)((byte*)_Right + 4));
+            int num2 = 0;
+            int num3 = 0;
+            if (num != 0)
+            {
+                num3 = *(int*)((byte*)_Right + 8);
+                num2 = (num3 - (int)num) / 48;
+            }
+
+            // An empty right-hand list just clears this one.
+            if (num2 == 0)
+            {
+                amy(this_);
+            }
+            else
+            {
+                uint num5 = (uint)(*(int*)((byte*)this_ + 4));
+                int num6;
+                if (num5 == 0)
+                {
+                    num6 = 0;
+                }
+                else
+                {
+                    num6 = (*(int*)((byte*)this_ + 8) - (int)num5) / 48;
+                }
+
+                if ((uint)num2 <= (uint)num6)
+                {
+                    // When the source has no more frames than this list, it copies over the front
+                    // and destroys the leftover tail. End is then reset to begin + source
+                    // count·48.
+                    AnimFrame* ptr = aol((AnimFrame*)num, (AnimFrame*)num3, (AnimFrame*)num5);
+                    ReleaseAnimFrameRange(this_, ptr, (AnimFrame*)*(int*)((byte*)this_ + 8));
+                    uint num7 = (uint)(*(int*)((byte*)_Right + 4));
+                    int num8;
+                    if (num7 == 0)
+                    {
+                        num8 = 0;
+                    }
+                    else
+                    {
+                        num8 = (*(int*)((byte*)_Right + 8) - (int)num7) / 48;
+                    }
+
+                    *(int*)((byte*)this_ + 8) = num8 * 48 + *(int*)((byte*)this_ + 4);
+                }
+                else
+                {
+                    int num10;
+                    if (num5 == 0)
+                    {
+                        num10 = 0;
+                    }
+                    else
+                    {
+                        // Capacity is measured from the pointer at +12 rather than the end
+                        // pointer, so spare room is reused without reallocating.
+                        num10 = (*(int*)((byte*)this_ + 12) - (int)num5) / 48;
+                    }
+
+                    if ((uint)num2 <= (uint)num10)
+                    {
+                        // Copies the first count frames over the live ones and constructs the rest
+                        // in the spare capacity. End is set to the end of the constructed tail.
+                        AnimFrame* ptr2 = (AnimFrame*)(GetAnimFrameCount(this_) * 48 + num);
+                        aol((AnimFrame*)num, ptr2, (AnimFrame*)num5);
+                        *(int*)((byte*)this_ + 8) = (int)aom(this_, ptr2, (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 8));
+                    }
+                    else
+                    {
+                        if (num5 != 0)
+                        {
+                            // Without enough room, the old frames are destroyed and freed before
+                            // reserving space for the source count. ReserveAnimFrames itself
+                            // clears the pointers.
+                            ReleaseAnimFrameRange(this_, (AnimFrame*)num5, (AnimFrame*)*(int*)((byte*)this_ + 8));
+                            delete((void*)*(int*)((byte*)this_ + 4));
+                        }
+
+                        if (ReserveAnimFrames(this_, GetAnimFrameCount(_Right)))
+                        {
+                            *(int*)((byte*)this_ + 8) = (int)aom(this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
+                        }
+                    }
+                }
+            }
+        }
+
+        return this_;
+    }
+
+    internal unsafe static uint GetAnimFrameCount(std.ae* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 48;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static void ReleaseAnimSet(std.dk* this_)
+    {
+        ClearAnimationList(this_);
+    }
+
+    internal unsafe static uint GetAnimSetCount(std.dk* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 60;
+        }
+
+        return (uint)num2;
+    }
+
+    internal unsafe static Animation* GetAnimationAt(std.dk* this_, uint _Pos)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)num) / 60))
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        return (Animation*)((int)(_Pos * 60) + *(int*)((byte*)this_ + 4));
+    }
+
+    internal unsafe static uint GetBitmapListCount(std.dj* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        int num2 = 0;
+        if (num != 0)
+        {
+            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+        }
+
+        return (uint)num2;
+    }
+
+    /// <summary>
+    /// Bitmap slots are 4-byte pointers, so index i lives at begin + 4·i. An out-of-range index
+    /// reports through the invalid-parameter handler.
+    /// </summary>
+    internal unsafe static BITMAP** GetBitmapSlotAt(std.dj* this_, uint _Pos)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)num >> 2))
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        return (BITMAP**)((int)(_Pos * 4) + *(int*)((byte*)this_ + 4));
+    }
+
+    /// <summary>
+    /// Always empties the three pointers first. A capacity of 0 then returns false and leaves the
+    /// list empty with no allocation.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool ReserveAnimFrames(std.ae* this_, uint _Capacity)
+    {
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+        if (_Capacity == 0)
+        {
+            return false;
+        }
+
+        // The largest allowed capacity is 89478485 frames. At 48 bytes each that is 4,294,967,280
+        // bytes, which still fits in 32 bits; anything larger goes to the length-error path.
+        if (89478485u < _Capacity)
+        {
+            anu();
+        }
+
+        AnimFrame* ptr = anv((std.AssignmentSlot*)this_, _Capacity);
+        *(int*)((byte*)this_ + 4) = (int)ptr;
+        *(int*)((byte*)this_ + 8) = (int)ptr;
+        *(int*)((byte*)this_ + 12) = (int)((int)_Capacity * 48 + (byte*)ptr);
+        return true;
+    }
+
+    internal unsafe static void ReleaseAnimFrameRange(std.ae* this_, AnimFrame* _First, AnimFrame* _Last)
+    {
+        for (AnimFrame* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (AnimFrame*)((byte*)ptr + 48))
+        {
+            DestroyString((std.ValueWrapper*)((byte*)ptr + 20));
+        }
+    }
+
+    internal unsafe static void ClearAnimFrames(std.ae* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
+            for (AnimFrame* ptr2 = (AnimFrame*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (AnimFrame*)((byte*)ptr2 + 48))
+            {
+                DestroyString((std.ValueWrapper*)((byte*)ptr2 + 20));
+            }
+
+            delete((void*)*(int*)((byte*)this_ + 4));
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    internal unsafe static void DeallocateAnimFrames(std.AssignmentSlot* this_, AnimFrame* _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    /// <summary>
+    /// Each 60-byte animation is destroyed in place before the block is freed, and all three
+    /// pointers are then zeroed.
+    /// </summary>
+    internal unsafe static void ClearAnimationList(std.dk* this_)
+    {
+        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        if (num != 0)
+        {
+            Animation* ptr = (Animation*)*(int*)((byte*)this_ + 8);
+            for (Animation* ptr2 = (Animation*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (Animation*)((byte*)ptr2 + 60))
+            {
+                ape((std.DataMarker*)this_, ptr2);
+            }
+
+            delete((void*)*(int*)((byte*)this_ + 4));
+        }
+
+        *(int*)((byte*)this_ + 4) = 0;
+        *(int*)((byte*)this_ + 8) = 0;
+        *(int*)((byte*)this_ + 12) = 0;
+    }
+
+    internal unsafe static BITMAP** FillBitmapPointers(std.dj* this_, BITMAP** _Ptr, uint _Count, BITMAP** _Val)
+    {
+        BITMAP** result = _Ptr;
+        for (uint num = _Count; num > 0; num--)
+        {
+            *(int*)result = *(int*)_Val;
+            result = (BITMAP**)((byte*)result + 4);
+        }
+
+        return (BITMAP**)((int)(_Count * 4) + (byte*)_Ptr);
+    }
+
+    /// <summary>
+    /// The iterator stores its owning list and a position. A begin pointer above the end pointer
+    /// reports an invalid parameter before the iterator is filled in.
+    /// </summary>
+    internal unsafe static std.dh* GetAnimFrameIterator(std.ae* this_, std.dh* _result)
+    {
+        AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 4);
+        *(int*)_result = 0;
+        if ((uint)ptr > (uint)(*(int*)((byte*)this_ + 8)))
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        *(int*)_result = (int)this_;
+        *(int*)((byte*)_result + 4) = (int)ptr;
+        return _result;
+    }
+
+    internal unsafe static std.dh* GetAnimFrameIteratorReverse(std.ae* this_, std.dh* _result)
+    {
+        AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
+        *(int*)_result = 0;
+        if ((uint)(*(int*)((byte*)this_ + 4)) > (uint)ptr)
+        {
+            _invalid_parameter_noinfo();
+        }
+
+        *(int*)_result = (int)this_;
+        *(int*)((byte*)_result + 4) = (int)ptr;
+        return _result;
+    }
+
+    internal unsafe static void DestroyAnimationRange(std.dk* this_, Animation* _First, Animation* _Last)
+    {
+        for (Animation* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (Animation*)((byte*)ptr + 60))
+        {
+            ape((std.DataMarker*)this_, ptr);
+        }
+    }
+
+    internal unsafe static void DeallocateAnimations(std.DataMarker* this_, Animation* _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    internal unsafe static void DeallocateBitmapPointers(std.DataNode* this_, BITMAP** _Ptr, uint __unnamed001)
+    {
+        delete(_Ptr);
+    }
+
+    /// <summary>
+    /// Copies the plain fields one by one and then constructs the string at +20. The destination
+    /// string must be raw memory here, not a live string, or it would leak.
+    /// </summary>
+    [SpecialName]
+    internal unsafe static AnimFrame* MoveAssignAnimFrame(AnimFrame* this_, AnimFrame* _Right)
+    {
+        *(float*)this_ = *(float*)_Right;
+        *(int*)((byte*)this_ + 4) = *(int*)((byte*)_Right + 4);
+        *(int*)((byte*)this_ + 8) = *(int*)((byte*)_Right + 8);
+        *((byte*)this_ + 12) = (byte)((sbyte*)_Right)[12];
+        *((byte*)this_ + 13) = (byte)((sbyte*)_Right)[13];
+        *(int*)((byte*)this_ + 16) = *(int*)((byte*)_Right + 16);
+        ConstructString((std.ValueWrapper*)((byte*)this_ + 20), (std.ValueWrapper*)((byte*)_Right + 20));
+        return this_;
+    }
+
+    internal unsafe static BITMAP** MoveBitmapRangeLeft(std.dj* this_, BITMAP** _First, BITMAP** _Last, BITMAP** _Ptr)
+    {
+        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = (int)num * 4;
+        BITMAP** result = (BITMAP**)(num2 + (byte*)_Ptr);
+        if (num > 0)
+        {
+            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return result;
+    }
+
+    internal unsafe static BITMAP** MoveBitmapRangeRight(BITMAP** _First, BITMAP** _Last, BITMAP** _Dest)
+    {
+        int num = (int)((byte*)_Last - (byte*)_First >> 2);
+        int num2 = num * 4;
+        BITMAP** ptr = (BITMAP**)((byte*)_Dest - num2);
+        if (num > 0)
+        {
+            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+        }
+
+        return ptr;
+    }
+
+    /// <summary>
+    /// Fills already constructed frames, so the string uses AssignString, not construction. An
+    /// empty range does nothing.
+    /// </summary>
+    internal unsafe static void FillAnimFrameRange(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Val)
+    {
+        if ((IntPtr)_First != (IntPtr)_Last)
+        {
+            AnimFrame* ptr = (AnimFrame*)((byte*)_Val + 4);
+            AnimFrame* ptr2 = (AnimFrame*)((byte*)_Val + 8);
+            AnimFrame* ptr3 = (AnimFrame*)((byte*)_Val + 12);
+            AnimFrame* ptr4 = (AnimFrame*)((byte*)_Val + 13);
+            AnimFrame* ptr5 = (AnimFrame*)((byte*)_Val + 16);
+            AnimFrame* ptr6 = (AnimFrame*)((byte*)_Val + 20);
+            do
+            {
+                *(float*)_First = *(float*)_Val;
+                *(int*)((byte*)_First + 4) = *(int*)ptr;
+                *(int*)((byte*)_First + 8) = *(int*)ptr2;
+                *((byte*)_First + 12) = (byte)((sbyte*)ptr3)[0];
+                *((byte*)_First + 13) = (byte)((sbyte*)ptr4)[0];
+                *(int*)((byte*)_First + 16) = *(int*)ptr5;
+                AssignString((std.ValueWrapper*)((byte*)_First + 20), (std.ValueWrapper*)ptr6);
+                _First = (AnimFrame*)((byte*)_First + 48);
+            }
+            while ((IntPtr)_First != (IntPtr)_Last);
+        }
+    }
+
+    /// <summary>
+    /// Each 60-byte animation has its frame list at the front, a name string at +16, and plain
+    /// fields at 44, 48, 52, 56 and 57.
+    /// </summary>
+    internal unsafe static void FillAnimationRange(Animation* _First, Animation* _Last, Animation* _Val)
+    {
+        if ((IntPtr)_First != (IntPtr)_Last)
+        {
+            Animation* ptr = (Animation*)((byte*)_Val + 16);
+            Animation* ptr2 = (Animation*)((byte*)_Val + 44);
+            Animation* ptr3 = (Animation*)((byte*)_Val + 48);
+            Animation* ptr4 = (Animation*)((byte*)_Val + 52);
+            Animation* ptr5 = (Animation*)((byte*)_Val + 56);
+            Animation* ptr6 = (Animation*)((byte*)_Val + 57);
+            do
+            {
+                AssignAnimQueue((std.ae*)_First, (std.ae*)_Val);
+                AssignString((std.ValueWrapper*)((byte*)_First + 16), (std.ValueWrapper*)ptr);
+                *((byte*)_First + 44) = (byte)((sbyte*)ptr2)[0];
+                *(float*)((byte*)_First + 48) = *(float*)ptr3;
+                *(int*)((byte*)_First + 52) = *(int*)ptr4;
+                *((byte*)_First + 56) = (byte)((sbyte*)ptr5)[0];
+                *((byte*)_First + 57) = (byte)((sbyte*)ptr6)[0];
+                _First = (Animation*)((byte*)_First + 60);
+            }
+            while ((IntPtr)_First != (IntPtr)_Last);
+        }
+    }
+
+    internal unsafe static void ConstructAnimFrameAt(std.AssignmentSlot* this_, AnimFrame* _Ptr, AnimFrame* _Val)
+    {
+        AnimFrame* ptr = _Ptr;
+        void* ptr2 = _Ptr;
+        bool flag = false;
+        try
+        {
+            if (_Ptr != null)
+            {
+                MoveAssignAnimFrame(_Ptr, _Val);
+            }
+
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr, ptr2);
+            }
+        }
+    }
+
+    internal unsafe static void DestroyAnimFrameAt(std.AssignmentSlot* this_, AnimFrame* _Ptr)
+    {
+        DestroyString((std.ValueWrapper*)((byte*)_Ptr + 20));
+    }
+
+    internal unsafe static void ConstructAnimationAt(std.DataMarker* this_, Animation* _Ptr, Animation* _Val)
+    {
+        Animation* ptr = _Ptr;
+        void* ptr2 = _Ptr;
+        bool flag = false;
+        try
+        {
+            if (_Ptr != null)
+            {
+                amv(_Ptr, _Val);
+            }
+
+            flag = true;
+        }
+        finally
+        {
+            if (!flag)
+            {
+                delete(ptr, ptr2);
+            }
+        }
+    }
+
+    internal unsafe static AnimFrame* CopyAnimFrameRange(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+    {
+        if ((IntPtr)_First != (IntPtr)_Last)
+        {
+            do
+            {
+                *(float*)_Dest = *(float*)_First;
+                *(int*)((byte*)_Dest + 4) = *(int*)((byte*)_First + 4);
+                *(int*)((byte*)_Dest + 8) = *(int*)((byte*)_First + 8);
+                *((byte*)_Dest + 12) = (byte)((sbyte*)_First)[12];
+                *((byte*)_Dest + 13) = (byte)((sbyte*)_First)[13];
+                *(int*)((byte*)_Dest + 16) = *(int*)((byte*)_First + 16);
+                AssignString((std.ValueWrapper*)((byte*)_Dest + 20), (std.ValueWrapper*)((byte*)_First + 20));
+                _Dest = (AnimFrame*)((byte*)_Dest + 48);
+                _First = (AnimFrame*)((byte*)_First + 48);
+            }
+            while ((IntPtr)_First != (IntPtr)_Last);
+        }
+
+        return _Dest;
+    }
+
+    internal unsafe static Animation* CopyAnimationRange(Animation* _First, Animation* _Last, Animation* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+    {
+        if ((IntPtr)_First != (IntPtr)_Last)
+        {
+            do
+            {
+                AssignAnimQueue((std.ae*)_Dest, (std.ae*)_First);
+                AssignString((std.ValueWrapper*)((byte*)_Dest + 16), (std.ValueWrapper*)((byte*)_First + 16));
+                *((byte*)_Dest + 44) = (byte)((sbyte*)_First)[44];
+                *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_First + 48);
+                *(int*)((byte*)_Dest + 52) = *(int*)((byte*)_First + 52);
+                *((byte*)_Dest + 56) = (byte)((sbyte*)_First)[56];
+                *((byte*)_Dest + 57) = (byte)((sbyte*)_First)[57];
+                _Dest = (Animation*)((byte*)_Dest + 60);
+                _First = (Animation*)((byte*)_First + 60);
+            }
+            while ((IntPtr)_First != (IntPtr)_Last);
+        }
+
+        return _Dest;
+    }
+
+    /// <summary>
+    /// Copies backward from _Last, so a range shifted to higher addresses within the same buffer
+    /// stays intact. It returns the new start of the destination.
+    /// </summary>
+    internal unsafe static AnimFrame* MoveAnimFrameRangeBack(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+    {
+        if ((IntPtr)_First != (IntPtr)_Last)
+        {
+            do
+            {
+                _Last = (AnimFrame*)((byte*)_Last - 48);
+                _Dest = (AnimFrame*)((byte*)_Dest - 48);
+                *(float*)_Dest = *(float*)_Last;
+                *(int*)((byte*)_Dest + 4) = *(int*)((byte*)_Last + 4);
+                *(int*)((byte*)_Dest + 8) = *(int*)((byte*)_Last + 8);
+                *((byte*)_Dest + 12) = (byte)((sbyte*)_Last)[12];
+                *((byte*)_Dest + 13) = (byte)((sbyte*)_Last)[13];
+                *(int*)((byte*)_Dest + 16) = *(int*)((byte*)_Last + 16);
+                AssignString((std.ValueWrapper*)((byte*)_Dest + 20), (std.ValueWrapper*)((byte*)_Last + 20));
+            }
+            while ((IntPtr)_Last != (IntPtr)_First);
+        }
+
+        return _Dest;
+    }
+
+    internal unsafe static Animation* MoveAnimationRangeBack(Animation* _First, Animation* _Last, Animation* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+    {
+        if ((IntPtr)_First != (IntPtr)_Last)
+        {
+            do
+            {
+                _Last = (Animation*)((byte*)_Last - 60);
+                _Dest = (Animation*)((byte*)_Dest - 60);
+                AssignAnimQueue((std.ae*)_Dest, (std.ae*)_Last);
+                AssignString((std.ValueWrapper*)((byte*)_Dest + 16), (std.ValueWrapper*)((byte*)_Last + 16));
+                *((byte*)_Dest + 44) = (byte)((sbyte*)_Last)[44];
+                *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_Last + 48);
+                *(int*)((byte*)_Dest + 52) = *(int*)((byte*)_Last + 52);
+                *((byte*)_Dest + 56) = (byte)((sbyte*)_Last)[56];
+                *((byte*)_Dest + 57) = (byte)((sbyte*)_Last)[57];
+            }
+            while ((IntPtr)_Last != (IntPtr)_First);
+        }
+
+        return _Dest;
+    }
+
+    internal unsafe static void DrawSubMapGrid(SubMap* this_, BITMAP* dst, int dstX, int dstY)
+    {
+        // Draws the 512×768 background bitmap first so the tiles land on top of it. The grid below
+        // covers the same area: 16 columns × 32 px = 512 and 24 rows × 32 px = 768.
+        blit((BITMAP*)*(int*)this_, dst, 0, 0, dstX, dstY, 512, 768);
+        // Tile indices start at byte 4 and are stored column by column. Moving one row down adds 1
+        // byte and moving one column right adds 24 bytes, so a tile at (col 2, row 5) sits at 4 +
+        // 2·24 + 5 = 57.
+        SubMap* ptr = (SubMap*)((byte*)this_ + 4);
+        int num = dstY;
+        // The outer loop walks the 24 rows and the inner loop walks 16 tiles per row. The counters
+        // count down, so the row and column totals are fixed.
+        for (uint num2 = 24u; num2 > 0; num2--)
+        {
+            int num3 = dstX;
+            SubMap* ptr2 = ptr;
+            uint num4 = 16u;
+            while (true)
+            {
+                // The tile byte is read as signed and selects an 8-byte slot in the tile table at
+                // offset 392. Index 3, for example, reads the bitmap pointer at 392 + 24 = 416.
+                draw_sprite(dst, (BITMAP*)*(int*)(*(sbyte*)ptr2 * 8 + (byte*)this_ + 392), num3, num);
+                num3 += 32;
+                ptr2 = (SubMap*)((byte*)ptr2 + 24);
+                num4--;
+                if (num4 <= 0)
+                {
+                    break;
+                }
+            }
+
+            num += 32;
+            ptr = (SubMap*)((byte*)ptr + 1);
+        }
+    }
+}
