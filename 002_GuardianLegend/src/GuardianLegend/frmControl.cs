@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 
 namespace GuardianLegend
@@ -13,6 +16,13 @@ namespace GuardianLegend
         private Label label1;
         private ListBox lstShooterLevels;
         private System.ComponentModel.IContainer components;
+        internal unsafe SubMap* subMap;
+        internal unsafe BITMAP* frameBitmap;
+
+        // The editor's folders, beside the game (both programs build into one folder).
+        internal static string SubmapDir = AppDomain.CurrentDomain.BaseDirectory + "Submaps" + Path.DirectorySeparatorChar;
+        internal static string BGDir = AppDomain.CurrentDomain.BaseDirectory + "BGs" + Path.DirectorySeparatorChar;
+        internal static string TileSetDir = AppDomain.CurrentDomain.BaseDirectory + "TileSets" + Path.DirectorySeparatorChar;
 
         public frmControl()
         {
@@ -133,6 +143,100 @@ namespace GuardianLegend
         private void chkTethers_CheckedChanged(object sender, EventArgs e)
         {
             Module1.SHOW_CHILD_TETHERS = chkTethers.Checked;
+        }
+
+        /// <summary>
+        /// Lists the shooter levels: the .gls submaps the editor saves.
+        /// </summary>
+        private void frmControl_Load(object sender, EventArgs e)
+        {
+            string[] files = Directory.GetFiles(SubmapDir, "*.gls");
+            Array.Sort(files);
+            foreach (string file in files)
+            {
+                lstShooterLevels.Items.Add(Path.GetFileName(file));
+            }
+        }
+
+        /// <summary>
+        /// Reads the selected .gls (BG name line, tileset name line, 16×24 tile bytes row by row) into
+        /// the game's SubMap and draws it into the frame bitmap.
+        /// </summary>
+        private unsafe void cmdLoadLevel_Click(object sender, EventArgs e)
+        {
+            if (lstShooterLevels.SelectedItem == null)
+            {
+                txtLog.AppendText("No level selected.\n");
+                return;
+            }
+
+            string level = (string)lstShooterLevels.SelectedItem;
+            byte[] data = File.ReadAllBytes(SubmapDir + level);
+            int bgEnd = Array.IndexOf(data, (byte)'\n');
+            int tileSetEnd = Array.IndexOf(data, (byte)'\n', bgEnd + 1);
+            string bgFile = Encoding.UTF8.GetString(data, 0, bgEnd - 1);
+            string tileSetFile = Encoding.UTF8.GetString(data, bgEnd + 1, tileSetEnd - bgEnd - 2);
+
+            BITMAP* bg = LoadBitmap(BGDir + bgFile);
+            BITMAP* tileSet = LoadBitmap(TileSetDir + tileSetFile);
+            if (bg == null || tileSet == null)
+            {
+                txtLog.AppendText(level + ": cannot load " + (bg == null ? "BG " + bgFile : "tileset " + tileSetFile) + "\n");
+                Module1.destroy_bitmap(bg);
+                Module1.destroy_bitmap(tileSet);
+                return;
+            }
+
+            ReleaseSubMap();
+            subMap = (SubMap*)Module1.@new(904u);
+            *(int*)subMap = (int)bg;
+            for (int y = 0; y < 24; ++y)
+            {
+                for (int x = 0; x < 16; ++x)
+                {
+                    *((byte*)subMap + 4 + x * 24 + y) = data[tileSetEnd + 1 + y * 16 + x];
+                }
+            }
+
+            for (int n = 0; n < 64; ++n)
+            {
+                BITMAP* tile = Module1.create_bitmap(32, 32);
+                Module1.blit(tileSet, tile, (n % 8) * 32, (n / 8) * 32, 0, 0, 32, 32);
+                *(int*)((byte*)subMap + 392 + n * 8) = (int)tile;
+                *(int*)((byte*)subMap + 396 + n * 8) = 0;
+            }
+
+            Module1.destroy_bitmap(tileSet);
+
+            if (frameBitmap == null)
+            {
+                frameBitmap = Module1.create_bitmap(512, 768);
+            }
+
+            Module1.DrawSubMapGrid(subMap, frameBitmap, 0, 0);
+            txtLog.AppendText("Loaded " + level + ": BG " + bgFile + ", tileset " + tileSetFile + "\n");
+        }
+
+        private unsafe static BITMAP* LoadBitmap(string fileName)
+        {
+            IntPtr name = Marshal.StringToHGlobalAnsi(fileName);
+            BITMAP* bitmap = Module1.load_bitmap((sbyte*)name, null);
+            Marshal.FreeHGlobal(name);
+            return bitmap;
+        }
+
+        private unsafe void ReleaseSubMap()
+        {
+            if (subMap != null)
+            {
+                Module1.destroy_bitmap((BITMAP*)*(int*)subMap);
+                for (int n = 0; n < 64; ++n)
+                {
+                    Module1.destroy_bitmap((BITMAP*)*(int*)((byte*)subMap + 392 + n * 8));
+                }
+
+                Module1.delete(subMap);
+            }
         }
     }
 }
