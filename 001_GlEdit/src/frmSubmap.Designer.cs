@@ -366,8 +366,8 @@ namespace GlEdit
         {
             if (e.Button == MouseButtons.Left)
             {
-                m_LeftTileW = (e.X / 32) - m_LeftTileX;
-                m_LeftTileH = (e.Y / 32) - m_LeftTileY;
+                m_LeftTileW = (e.X / 32) - m_LeftTileX + 1;
+                m_LeftTileH = (e.Y / 32) - m_LeftTileY + 1;
                 if (m_LeftTileW <= 0) m_LeftTileW = 1;
                 if (m_LeftTileH <= 0) m_LeftTileH = 1;
                 if (m_LeftTileW > 8) m_LeftTileW = 8;
