@@ -127,7 +127,6 @@ internal partial class Module1
             throw new InvalidOperationException("Native start-up was entered again while it was running.");
         }
 
-        __native_startup_state = __enative_startup_state.__initializing;
         __native_startup_state = __enative_startup_state.__initialized;
     }
 
