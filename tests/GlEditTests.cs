@@ -63,6 +63,11 @@ public class GlEditTests
                 timer.Stop();
                 object view = typeof(FileDialog).GetField("mwfFileView", Any).GetValue(dialog);
                 folder = (string)view.GetType().GetProperty("CurrentFolder").GetValue(view);
+                // Mono's dialog makes thumbnails of the .bmp files on a thread that calls this one while it holds
+                // a lock that closing the dialog takes: stop it and let its last call through first
+                object thumbs = view.GetType().GetField("thumbCreator", Any).GetValue(view);
+                thumbs.GetType().GetField("stopped", Any).SetValue(thumbs, true);
+                for (var until = DateTime.Now.AddMilliseconds(200); DateTime.Now < until; System.Threading.Thread.Sleep(10)) Application.DoEvents();
                 ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = path;
                 ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
             };
