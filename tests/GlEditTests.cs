@@ -16,7 +16,8 @@ using Xunit;
 public class GlEditTests
 {
     const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-    static readonly Color Bg = Color.FromArgb(0, 128, 0), Mark = Color.FromArgb(200, 200, 0);
+    static readonly Color Bg = Color.FromArgb(0, 128, 0), Mark = Color.FromArgb(200, 200, 0), Other = Color.FromArgb(90, 30, 160);
+    static readonly string Elsewhere;   // another folder holding a bg.bmp and a tiles.bmp of one colour, Other
 
     // Tile n's colour (never magenta); tile 1's left half is magenta.
     static Color TileColor(int n) => Color.FromArgb(n * 4, 0, 255 - n * 4);
@@ -40,6 +41,14 @@ public class GlEditTests
             g.Clear(Bg);
             g.FillRectangle(new SolidBrush(Mark), 2 * 32, 3 * 32, 32, 32);   // BG cell (2,3)
             bg.Save(clsGlobal.BGDir + "bg.bmp", ImageFormat.Bmp);
+        }
+        Elsewhere = Directory.CreateDirectory(root + "Elsewhere").FullName + Path.DirectorySeparatorChar;
+        using (var other = new Bitmap(512, 768, PixelFormat.Format24bppRgb))
+        using (var g = Graphics.FromImage(other))
+        {
+            g.Clear(Other);
+            other.Save(Elsewhere + "bg.bmp", ImageFormat.Bmp);
+            other.Save(Elsewhere + "tiles.bmp", ImageFormat.Bmp);
         }
     }
 
@@ -136,6 +145,9 @@ public class GlEditTests
         Assert.Equal("bg.bmp", Text(f, "lblBG"));
         Same(Mark, Pixel(f, "imgSubmap", 2 * 32 + 5, 3 * 32 + 5));
         Same(Bg, Pixel(f, "imgSubmap", 300, 700));
+        Open(f, "btnBG_Click", Elsewhere + "bg.bmp");   // a BG from another folder
+        Assert.Equal("bg.bmp", Text(f, "lblBG"));
+        Same(Other, Pixel(f, "imgSubmap", 2 * 32 + 5, 3 * 32 + 5));
     }
 
     [Fact]
@@ -147,6 +159,9 @@ public class GlEditTests
         Assert.Equal("tiles.bmp", Text(f, "lblTileset"));
         Same(TileColor(9), Pixel(f, "imgTileSet", 40, 40));
         Same(TileColor(0), Pixel(f, "imgSubmap", 300, 700));
+        Open(f, "btnTileset_Click", Elsewhere + "tiles.bmp");   // a tileset from another folder
+        Assert.Equal("tiles.bmp", Text(f, "lblTileset"));
+        Same(Other, Pixel(f, "imgTileSet", 40, 40));
     }
 
     [Fact]

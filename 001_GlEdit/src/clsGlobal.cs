@@ -41,6 +41,7 @@ namespace GlEdit
             }
 
             tiles.Dispose();
+            imageAttr.Dispose();
         }
 	}
 }

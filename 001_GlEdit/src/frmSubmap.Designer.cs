@@ -330,6 +330,7 @@ namespace GlEdit
             imageAttr.SetColorKey(Color.FromArgb(255, 0, 255), Color.FromArgb(255, 0, 255));
 
             m_SubmapG.DrawImage(imgTileSet.Image, points, OriRect, GraphicsUnit.Pixel, imageAttr);
+            imageAttr.Dispose();
         }
 
         private void btnTileset_Click(object sender, System.EventArgs e)
@@ -337,7 +338,7 @@ namespace GlEdit
             DialogResult result = clsGlobal.m_frmMain.DoOpenDialog(clsGlobal.TileSetDir, "GL Tileset|*.bmp");
             if (result == DialogResult.OK)
             {
-                OpenTileSet(clsGlobal.m_frmMain.openFileDialog1.SafeFileName);
+                OpenTileSet(clsGlobal.m_frmMain.openFileDialog1.FileName);
 
                 PaintTileSet();
                 PaintTileSelection();
@@ -350,8 +351,10 @@ namespace GlEdit
 
         private void OpenTileSet(string fileName)
         {
-            lblTileset.Text = fileName;
-            m_TileSetImage = new Bitmap(clsGlobal.TileSetDir + fileName);
+            lblTileset.Text = Path.GetFileName(fileName);
+            Bitmap old = m_TileSetImage;
+            m_TileSetImage = new Bitmap(Path.Combine(clsGlobal.TileSetDir, fileName));
+            old.Dispose();
         }
 
         private void imgTileSet_Click(object sender, System.EventArgs e)
@@ -374,10 +377,13 @@ namespace GlEdit
                 if (m_LeftTileH > 8) m_LeftTileH = 8;
 
                 //repaint
+                m_TileSetG.Dispose();
                 m_TileSetG = Graphics.FromImage(imgTileSet.Image);
                 PaintTileSet();
 
-                m_TileSetG.DrawRectangle(new Pen(Color.Red, 2), new Rectangle(m_LeftTileX * 32, m_LeftTileY * 32, m_LeftTileW * 32, m_LeftTileH * 32));
+                Pen pen = new Pen(Color.Red, 2);
+                m_TileSetG.DrawRectangle(pen, new Rectangle(m_LeftTileX * 32, m_LeftTileY * 32, m_LeftTileW * 32, m_LeftTileH * 32));
+                pen.Dispose();
 
 
                 imgTileSet.Invalidate();
@@ -385,11 +391,14 @@ namespace GlEdit
             else
             {
                 //repaint
+                m_TileSetG.Dispose();
                 m_TileSetG = Graphics.FromImage(imgTileSet.Image);
                 PaintTileSet();
 
                 //re draw new rect
-                m_TileSetG.DrawRectangle(new Pen(Color.Red, 2), new Rectangle((e.X / 32) * 32, (e.Y / 32) * 32, 32, 32));
+                Pen pen = new Pen(Color.Red, 2);
+                m_TileSetG.DrawRectangle(pen, new Rectangle((e.X / 32) * 32, (e.Y / 32) * 32, 32, 32));
+                pen.Dispose();
 
                 imgTileSet.Invalidate();
             }
@@ -481,7 +490,7 @@ namespace GlEdit
             DialogResult result = clsGlobal.m_frmMain.DoOpenDialog(clsGlobal.BGDir, "GL BG|*.bmp");
             if (result == DialogResult.OK)
             {
-                OpenBG(clsGlobal.m_frmMain.openFileDialog1.SafeFileName);
+                OpenBG(clsGlobal.m_frmMain.openFileDialog1.FileName);
                 clsGlobal.PaintSubmap(m_BG, m_TileSetImage, m_SubmapG, m_TileMap);
                 imgSubmap.Invalidate();
             }
@@ -489,8 +498,10 @@ namespace GlEdit
 
         private void OpenBG(string fileName)
         {
-            m_BG = new Bitmap(clsGlobal.BGDir + fileName);
-            lblBG.Text = fileName;
+            Bitmap old = m_BG;
+            m_BG = new Bitmap(Path.Combine(clsGlobal.BGDir, fileName));
+            old.Dispose();
+            lblBG.Text = Path.GetFileName(fileName);
         }
 
         private void saveToolStripMenuItem_Click(object sender, EventArgs e)
@@ -527,36 +538,48 @@ namespace GlEdit
             {
                 FileStream fs = new FileStream(clsGlobal.m_frmMain.openFileDialog1.FileName, FileMode.Open);
                 BinaryReader br = new BinaryReader(fs);
-
-                char readChar;
                 string bgFile = "";
-                do
-                {
-                    readChar = br.ReadChar();
-                    bgFile += readChar;
-                }
-                while (readChar != '\n');
-                bgFile = bgFile.Substring(0, bgFile.Length - 2);
-
-
                 string tileSet = "";
-                do
+                int[,] tileMap = (int[,])m_TileMap.Clone();
+                try
                 {
-                    readChar = br.ReadChar();
-                    tileSet += readChar;
-                }
-                while (readChar != '\n');
-                tileSet = tileSet.Substring(0, tileSet.Length - 2);
-
-
-                for (int y = 0; y < 24; ++y)
-                {
-                    for (int x = 0; x < 16; ++x)
+                    char readChar;
+                    do
                     {
-                        m_TileMap[x, y] = br.ReadByte();
+                        readChar = br.ReadChar();
+                        bgFile += readChar;
+                    }
+                    while (readChar != '\n');
+                    bgFile = bgFile.Substring(0, bgFile.Length - 2);
+
+
+                    do
+                    {
+                        readChar = br.ReadChar();
+                        tileSet += readChar;
+                    }
+                    while (readChar != '\n');
+                    tileSet = tileSet.Substring(0, tileSet.Length - 2);
+
+
+                    for (int y = 0; y < 24; ++y)
+                    {
+                        for (int x = 0; x < 16; ++x)
+                        {
+                            m_TileMap[x, y] = br.ReadByte();
+                        }
                     }
                 }
-                br.Close();
+                catch (EndOfStreamException)
+                {
+                    m_TileMap = tileMap;
+                    MessageBox.Show(clsGlobal.m_frmMain.openFileDialog1.SafeFileName + " ends before its whole submap.", "Submap Editor");
+                    return;
+                }
+                finally
+                {
+                    br.Close();
+                }
 
                 OpenTileSet(tileSet);
 
