@@ -238,7 +238,7 @@ public unsafe class GameTests
         Assert.Equal(new[] { "e0", "e0", "e1", "e0" }, new[] { Text(entries), Text(entries + 32), Text(entries + 64), Text(entries + 96) });
 
         byte* frames = Frames(4, 1f, 2f, 3f, 4f);
-        Module1.aol((AnimFrame*)frames, (AnimFrame*)(frames + 96), (AnimFrame*)(frames + 96));
+        Module1.CopyAnimFrames((AnimFrame*)frames, (AnimFrame*)(frames + 96), (AnimFrame*)(frames + 96));
         Assert.Equal(2f, *(float*)(frames + 144));
         Assert.Equal("f2", Text(frames + 144 + 20));
         Module1.MoveAnimFrameRangeBack((AnimFrame*)frames, (AnimFrame*)(frames + 96), (AnimFrame*)(frames + 144), default, default, default);
@@ -246,7 +246,7 @@ public unsafe class GameTests
     }
 
     [Fact]
-    public void AssignAnimQueueReusesCopiesIntoCapacityOrReallocates()
+    public void AssignAnimFrameListReusesCopiesIntoCapacityOrReallocates()
     {
         byte* right = Block(16);
         SetList(right, Frames(2, 5f, 6f), 2, 2, 48);
@@ -254,13 +254,13 @@ public unsafe class GameTests
 
         // Enough live frames: copied over, the tail destroyed.
         SetList(left, Frames(3, 1f, 2f, 3f), 3, 3, 48);
-        Module1.AssignAnimQueue((std.ae*)left, (std.ae*)right);
+        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)right);
         Assert.Equal(2, Count(left, 48));
         Assert.Equal("f6", Text((byte*)*(int*)(left + 4) + 68));
 
         // Room in the capacity: one copied over, one constructed.
         SetList(left, Frames(3, 1f), 1, 3, 48);
-        Module1.AssignAnimQueue((std.ae*)left, (std.ae*)right);
+        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)right);
         Assert.Equal(2, Count(left, 48));
         Assert.Equal(6f, *(float*)((byte*)*(int*)(left + 4) + 48));
         Assert.Equal("f6", Text((byte*)*(int*)(left + 4) + 68));
@@ -268,13 +268,13 @@ public unsafe class GameTests
         // No room: freed and reallocated.
         byte* small = Frames(1, 1f);
         SetList(left, small, 1, 1, 48);
-        Module1.AssignAnimQueue((std.ae*)left, (std.ae*)right);
+        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)right);
         Assert.NotEqual((int)small, *(int*)(left + 4));
         Assert.Equal(2, Count(left, 48));
         Assert.Equal("f5", Text((byte*)*(int*)(left + 4) + 20));
 
         // An empty right-hand list empties this one.
-        Module1.AssignAnimQueue((std.ae*)left, (std.ae*)Block(16));
+        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)Block(16));
         Assert.Equal(0, Count(left, 48));
 
         Assert.False(Module1.ReserveAnimFrames((std.ae*)left, 0));
@@ -389,7 +389,7 @@ public unsafe class GameTests
         b.LanguageSupport languageSupport;
         Module1.AllocHandleStorage(&languageSupport);
         __enative_startup_state state = Module1.__native_startup_state;
-        int count = Module1.ep;
+        int count = Module1.moduleCount;
         Module1.__native_startup_state = __enative_startup_state.__initializing;
         Exception thrown = null;
         try
@@ -404,6 +404,6 @@ public unsafe class GameTests
         Module1.__native_startup_state = state;
         Module1.FreeHandleStorage(&languageSupport);
         Assert.NotNull(thrown);
-        Assert.Equal(count, Module1.ep);
+        Assert.Equal(count, Module1.moduleCount);
     }
 }

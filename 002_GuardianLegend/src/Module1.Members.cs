@@ -25,7 +25,7 @@ internal partial class Module1
     /// <summary>
     /// The game's main, as the native function pointer WinMain hands to _WinMain.
     /// </summary>
-    internal static readonly IntPtr no = Marshal.GetFunctionPointerForDelegate(gameMain);
+    internal static readonly IntPtr gameMainPointer = Marshal.GetFunctionPointerForDelegate(gameMain);
 
     private unsafe static int GameMain(int argc, sbyte** argv)
     {
@@ -42,60 +42,60 @@ internal partial class Module1
     internal static __enative_startup_state __native_startup_state;
 
     // The per-process part (the process exit list) is set up.
-    internal static bool exitInProgress;
+    internal static bool hasPerProcess;
 
     // The native part is started.
-    internal static bool eo;
+    internal static bool hasNative;
 
     // The native part was started by this module's constructor and is torn down by OnProcessExit.
-    internal static bool es;
+    internal static bool nativeStartedHere;
 
     // Count of registered modules.
-    internal static int ep;
+    internal static int moduleCount;
 
     // The process exit list: begin, end, capacity. Its entries are delegate*<void>, kept as void*
     // (Mono cannot compile a pointer to a function pointer type).
-    internal unsafe static void** ez;
+    internal unsafe static void** __onexitbegin_m;
 
-    internal unsafe static void** fa;
+    internal unsafe static void** __onexitend_m;
 
-    internal static uint ey;
+    internal static uint __exit_list_size;
 
     /// <summary>
     /// The per-process part still has to be set up.
     /// </summary>
-    internal unsafe static bool vr()
+    internal unsafe static bool PerProcessNeedsInit()
     {
-        return ez == null;
+        return __onexitbegin_m == null;
     }
 
     /// <summary>
     /// The native part still has to be started.
     /// </summary>
-    internal static bool vs()
+    internal static bool NativeNeedsInit()
     {
-        return !wx();
+        return !IsNativeInitialized();
     }
 
     /// <summary>
     /// Initialises the default domain: starts the native part and sets up the process exit list.
     /// </summary>
-    internal static void vu()
+    internal static void InitializeDefaultDomain()
     {
-        if (IsNativeShutdownPending())
+        if (DefaultDomainNeedsInit())
         {
             _initatexit_m();
-            exitInProgress = true;
-            eo = true;
+            hasPerProcess = true;
+            hasNative = true;
         }
     }
 
     /// <summary>
     /// The module's registration steps, each with the message used if it throws.
     /// </summary>
-    internal unsafe static void wi(b.LanguageSupport* this_)
+    internal unsafe static void InitializeModule(b.LanguageSupport* this_)
     {
-        FailOnDefaultDomainInit(this_);
+        InitializeDefaultDomainStep(this_);
         SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load during appdomain initialization.\n");
         _initatexit_app_domain();
         RegisterAtexitCallback();
@@ -105,13 +105,13 @@ internal partial class Module1
     /// <summary>
     /// The final native teardown, run by the last module to leave.
     /// </summary>
-    internal static void wl()
+    internal static void TeardownNative()
     {
         _exit_callback();
         __native_startup_state = __enative_startup_state.__uninitialized;
     }
 
-    internal static bool wx()
+    internal static bool IsNativeInitialized()
     {
         return __native_startup_state == __enative_startup_state.__initialized;
     }
@@ -120,7 +120,7 @@ internal partial class Module1
     /// Starts the native part; the stand-in library needs no set-up of its own. Entering it again
     /// while it runs is an error.
     /// </summary>
-    internal static void ww()
+    internal static void InitializeNative()
     {
         if (__native_startup_state == __enative_startup_state.__initializing)
         {
@@ -133,14 +133,14 @@ internal partial class Module1
     /// <summary>
     /// Registered on the domain's exit list: runs the process exit list when the domain goes.
     /// </summary>
-    internal static void wz()
+    internal static void OnDomainExit()
     {
         _exit_callback();
     }
 
     internal unsafe static void _exit_callback()
     {
-        RunExitList(ref ez, ref fa, ref ey);
+        RunExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size);
     }
 
     internal unsafe static void _app_exit_callback()
@@ -150,7 +150,7 @@ internal partial class Module1
 
     internal unsafe static int _atexit_m(delegate*<void> func)
     {
-        return AddExit(ref ez, ref fa, ref ey, func);
+        return AddExit(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size, func);
     }
 
     internal unsafe static int _atexit_m_appdomain(delegate*<void> func)
@@ -204,38 +204,38 @@ internal partial class Module1
 
     // Exit callbacks that RegisterExitCallbackA–Z register: the destructors of the module's global
     // objects. This part of the program holds no such globals, so they have nothing to destroy.
-    internal static void za() { }
-    internal static void zk() { }
-    internal static void zt() { }
-    internal static void aac() { }
-    internal static void aeu() { }
-    internal static void afm() { }
-    internal static void aja() { }
-    internal static void ajc() { }
-    internal static void ajh() { }
-    internal static void ajj() { }
-    internal static void ajl() { }
-    internal static void ajn() { }
-    internal static void ajs() { }
-    internal static void aju() { }
-    internal static void ajz() { }
-    internal static void akb() { }
-    internal static void akg() { }
-    internal static void aki() { }
-    internal static void akk() { }
-    internal static void akm() { }
-    internal static void akr() { }
-    internal static void akt() { }
-    internal static void aky() { }
-    internal static void ala() { }
-    internal static void alf() { }
-    internal static void alh() { }
+    internal static void ExitCallbackA() { }
+    internal static void ExitCallbackB() { }
+    internal static void ExitCallbackC() { }
+    internal static void ExitCallbackD() { }
+    internal static void ExitCallbackE() { }
+    internal static void ExitCallbackF() { }
+    internal static void ExitCallbackG() { }
+    internal static void ExitCallbackH() { }
+    internal static void ExitCallbackI() { }
+    internal static void ExitCallbackJ() { }
+    internal static void ExitCallbackK() { }
+    internal static void ExitCallbackL() { }
+    internal static void ExitCallbackM() { }
+    internal static void ExitCallbackN() { }
+    internal static void ExitCallbackO() { }
+    internal static void ExitCallbackP() { }
+    internal static void ExitCallbackQ() { }
+    internal static void ExitCallbackR() { }
+    internal static void ExitCallbackS() { }
+    internal static void ExitCallbackT() { }
+    internal static void ExitCallbackU() { }
+    internal static void ExitCallbackV() { }
+    internal static void ExitCallbackW() { }
+    internal static void ExitCallbackX() { }
+    internal static void ExitCallbackY() { }
+    internal static void ExitCallbackZ() { }
 
     /// <summary>
     /// The shared entity update: moves by the speed at 12/16 and the scroll, counts the update at
     /// 100, and reports whether the entity lives on (health at 68 above 0).
     /// </summary>
-    internal unsafe static int aca(Entity* this_, float deltaTime, float deltaScroll)
+    internal unsafe static int UpdateEntity(Entity* this_, float deltaTime, float deltaScroll)
     {
         *(float*)((byte*)this_ + 4) += *(float*)((byte*)this_ + 12) * deltaTime;
         *(float*)((byte*)this_ + 8) += *(float*)((byte*)this_ + 16) * deltaTime + deltaScroll;
@@ -246,7 +246,7 @@ internal partial class Module1
     /// <summary>
     /// The shared entity release.
     /// </summary>
-    internal unsafe static void abu(Entity* this_)
+    internal unsafe static void ReleaseEntity(Entity* this_)
     {
         delete(this_);
     }
@@ -254,7 +254,7 @@ internal partial class Module1
     /// <summary>
     /// The shared bounds: the box from (x, y) of the width and height scaled.
     /// </summary>
-    internal unsafe static BoundingBox* acc(Entity* this_, BoundingBox* _result, float scale)
+    internal unsafe static BoundingBox* GetEntityBounds(Entity* this_, BoundingBox* _result, float scale)
     {
         *(float*)_result = *(float*)((byte*)this_ + 4);
         *(float*)((byte*)_result + 4) = *(float*)((byte*)this_ + 8);
@@ -288,22 +288,22 @@ internal partial class Module1
         return this_;
     }
 
-    internal unsafe static ShipCurvePathEnemy* zb(ShipCurvePathEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
+    internal unsafe static ShipCurvePathEnemy* ConstructShipCurvePathEnemy(ShipCurvePathEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
     {
         return (ShipCurvePathEnemy*)ConstructEnemy((Entity*)this_, x, y, param1, param2, param3, param4);
     }
 
-    internal unsafe static MeteorEnemy* zl(MeteorEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
+    internal unsafe static MeteorEnemy* ConstructMeteorEnemy(MeteorEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
     {
         return (MeteorEnemy*)ConstructEnemy((Entity*)this_, x, y, param1, param2, param3, param4);
     }
 
-    internal unsafe static RedShipEnemy* zu(RedShipEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
+    internal unsafe static RedShipEnemy* ConstructRedShipEnemy(RedShipEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
     {
         return (RedShipEnemy*)ConstructEnemy((Entity*)this_, x, y, param1, param2, param3, param4);
     }
 
-    internal unsafe static MetalRingEnemy* aad(MetalRingEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
+    internal unsafe static MetalRingEnemy* ConstructMetalRingEnemy(MetalRingEnemy* this_, float x, float y, int param1, int param2, int param3, int param4)
     {
         return (MetalRingEnemy*)ConstructEnemy((Entity*)this_, x, y, param1, param2, param3, param4);
     }
@@ -312,7 +312,7 @@ internal partial class Module1
     /// Draws the animation's current frame: bitmap index at 16 of the frame, offset by the ints at
     /// 4 and 8, flipped across by the byte at 12 and upside down by the byte at 13.
     /// </summary>
-    internal unsafe static void aly(Animation* this_, std.dj* bitmaps, BITMAP* dst, int x, int y)
+    internal unsafe static void DrawAnimationFrame(Animation* this_, std.dj* bitmaps, BITMAP* dst, int x, int y)
     {
         AnimFrame* frame = GetAnimationFrameAt(this_);
         if (frame != null)
@@ -344,7 +344,7 @@ internal partial class Module1
     /// <summary>
     /// Takes the first entry off the queue (one entry a block) and lowers the count at 16.
     /// </summary>
-    internal unsafe static void ank(std.dl* this_)
+    internal unsafe static void PopAnimDeque(std.dl* this_)
     {
         uint count = *(uint*)((byte*)this_ + 16);
         if (count != 0)
@@ -359,11 +359,11 @@ internal partial class Module1
     /// <summary>
     /// Releases the queue: its entries, their blocks and the block map.
     /// </summary>
-    internal unsafe static void anm(std.dl* this_)
+    internal unsafe static void DestroyAnimDeque(std.dl* this_)
     {
         while (*(int*)((byte*)this_ + 16) != 0)
         {
-            ank(this_);
+            PopAnimDeque(this_);
         }
 
         int map = *(int*)((byte*)this_ + 4);
@@ -381,13 +381,13 @@ internal partial class Module1
     /// <summary>
     /// Empties the frame list and keeps its storage.
     /// </summary>
-    internal unsafe static void amy(std.ae* this_)
+    internal unsafe static void EraseAnimFrames(std.ae* this_)
     {
         ReleaseAnimFrameRange(this_, (AnimFrame*)*(int*)((byte*)this_ + 4), (AnimFrame*)*(int*)((byte*)this_ + 8));
         *(int*)((byte*)this_ + 8) = *(int*)((byte*)this_ + 4);
     }
 
-    internal unsafe static AnimFrame* aol(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest)
+    internal unsafe static AnimFrame* CopyAnimFrames(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest)
     {
         return CopyAnimFrameRange(_First, _Last, _Dest, default, default, default);
     }
@@ -395,7 +395,7 @@ internal partial class Module1
     /// <summary>
     /// Copies frames into raw memory, constructing each, and returns the end of the copies.
     /// </summary>
-    internal unsafe static AnimFrame* aom(std.ae* this_, AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest)
+    internal unsafe static AnimFrame* ConstructAnimFrameCopies(std.ae* this_, AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest)
     {
         for (; (IntPtr)_First != (IntPtr)_Last; _First = (AnimFrame*)((byte*)_First + 48))
         {
@@ -406,12 +406,12 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static void anu()
+    internal static void ThrowAnimFramesTooLong()
     {
         throw new InvalidOperationException("vector<T> too long");
     }
 
-    internal unsafe static AnimFrame* anv(std.AssignmentSlot* this_, uint _Count)
+    internal unsafe static AnimFrame* AllocateAnimFrames(std.AssignmentSlot* this_, uint _Count)
     {
         return (AnimFrame*)@new(_Count * 48u);
     }
@@ -419,7 +419,7 @@ internal partial class Module1
     /// <summary>
     /// Destroys one 60-byte Animation in place: its frame list, then its string at 16.
     /// </summary>
-    internal unsafe static void ape(std.DataMarker* this_, Animation* _Ptr)
+    internal unsafe static void DestroyAnimationAt(std.DataMarker* this_, Animation* _Ptr)
     {
         ClearAnimFrames((std.ae*)_Ptr);
         DestroyString((std.ValueWrapper*)((byte*)_Ptr + 16));
@@ -428,11 +428,11 @@ internal partial class Module1
     /// <summary>
     /// Copy-constructs an Animation in raw memory, field for field as CopyAnimationRange copies.
     /// </summary>
-    internal unsafe static Animation* amv(Animation* this_, Animation* _Right)
+    internal unsafe static Animation* ConstructAnimationCopy(Animation* this_, Animation* _Right)
     {
         if (ReserveAnimFrames((std.ae*)this_, GetAnimFrameCount((std.ae*)_Right)))
         {
-            *(int*)((byte*)this_ + 8) = (int)aom((std.ae*)this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
+            *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies((std.ae*)this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
         }
 
         ConstructString((std.ValueWrapper*)((byte*)this_ + 16), (std.ValueWrapper*)((byte*)_Right + 16));

@@ -757,14 +757,14 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IsNativeShutdownPending()
+    internal static bool DefaultDomainNeedsInit()
     {
-        if (vr() && !exitInProgress)
+        if (PerProcessNeedsInit() && !hasPerProcess)
         {
             return true;
         }
 
-        if (vs() && !eo && __native_startup_state == __enative_startup_state.__uninitialized)
+        if (NativeNeedsInit() && !hasNative && __native_startup_state == __enative_startup_state.__uninitialized)
         {
             return true;
         }
@@ -807,14 +807,14 @@ internal partial class Module1
         dxState = b.Progress.State.NoData;
     }
 
-    internal unsafe static void FailOnDefaultDomainInit(b.LanguageSupport* this_)
+    internal unsafe static void InitializeDefaultDomainStep(b.LanguageSupport* this_)
     {
         SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        vu();
+        InitializeDefaultDomain();
     }
 
     [DebuggerStepThrough]
-    internal unsafe static void FailOnUnloadRegistration(b.LanguageSupport* this_)
+    internal unsafe static void RegisterUnloadStep(b.LanguageSupport* this_)
     {
         SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load during registration for the unload events.\n");
         RegisterUnloadHandler(OnDomainUnload);
@@ -832,15 +832,15 @@ internal partial class Module1
     internal unsafe static int OnProcessExit(void* cookie)
     {
         _exit_callback();
-        exitInProgress = false;
-        if (es)
+        hasPerProcess = false;
+        if (nativeStartedHere)
         {
             _cexit();
             __native_startup_state = __enative_startup_state.__uninitialized;
-            es = false;
+            nativeStartedHere = false;
         }
 
-        eo = false;
+        hasNative = false;
         return 0;
     }
 
@@ -857,11 +857,11 @@ internal partial class Module1
         {
             // The decrement counts down the modules that registered. Only the caller that brings
             // it to zero runs the final native teardown, after its own exit callbacks.
-            bool flag = Interlocked.Decrement(ref ep) == 0;
+            bool flag = Interlocked.Decrement(ref moduleCount) == 0;
             _app_exit_callback();
             if (flag)
             {
-                wl();
+                TeardownNative();
             }
         }
     }
@@ -872,11 +872,11 @@ internal partial class Module1
     {
         try
         {
-            bool flag = Interlocked.Decrement(ref ep) == 0;
+            bool flag = Interlocked.Decrement(ref moduleCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
-                wl();
+                TeardownNative();
             }
         }
         catch (Exception ex)
@@ -908,11 +908,11 @@ internal partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref ep);
+                Interlocked.Increment(ref moduleCount);
                 flag = true;
             }
 
-            wi(this_);
+            InitializeModule(this_);
         }
         catch (Exception ex)
         {
@@ -988,19 +988,19 @@ internal partial class Module1
 
     internal unsafe static void RegisterAtexitCallback()
     {
-        _atexit_m_appdomain(&wz);
+        _atexit_m_appdomain(&OnDomainExit);
     }
 
     [DebuggerStepThrough]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool EnsureAtexitInitialized()
     {
-        if (!wx())
+        if (!IsNativeInitialized())
         {
-            ww();
+            InitializeNative();
         }
 
-        return wx();
+        return IsNativeInitialized();
     }
 
     [DebuggerStepThrough]
@@ -1013,9 +1013,9 @@ internal partial class Module1
             // The block holds 32 function pointers, which matches the stored size of 32. Begin and
             // end start equal, so the list is empty.
             IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(void*));
-            ez = (void**)intPtr.ToPointer();
-            fa = ez;
-            ey = 32u;
+            __onexitbegin_m = (void**)intPtr.ToPointer();
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32u;
             result = 1;
         }
 
@@ -1092,7 +1092,7 @@ internal partial class Module1
 
     internal unsafe static void ReleaseBulletEntity(BulletEntity* this_)
     {
-        abu((Entity*)this_);
+        ReleaseEntity((Entity*)this_);
     }
 
     /// <summary>
@@ -1149,7 +1149,7 @@ internal partial class Module1
 
     internal unsafe static int UpdateEnemyEntity(EnemyEntity* this_, float deltaTime, float deltaScroll)
     {
-        return aca((Entity*)this_, deltaTime, deltaScroll);
+        return UpdateEntity((Entity*)this_, deltaTime, deltaScroll);
     }
 
     /// <summary>
@@ -1177,7 +1177,7 @@ internal partial class Module1
         {
             if (ptr != null)
             {
-                result = zb(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructShipCurvePathEnemy(ptr, x, y, param1, param2, param3, param4);
             }
             else
             {
@@ -1202,12 +1202,12 @@ internal partial class Module1
 
     internal unsafe static void RegisterExitCallbackA()
     {
-        _atexit_m(&za);
+        _atexit_m(&ExitCallbackA);
     }
 
     internal unsafe static void ReleaseEnemyEntity(EnemyEntity* this_)
     {
-        abu((Entity*)this_);
+        ReleaseEntity((Entity*)this_);
     }
 
     internal unsafe static Entity* CreateMeteorEnemy(float x, float y, int param1, int param2, int param3, int param4)
@@ -1219,7 +1219,7 @@ internal partial class Module1
         {
             if (ptr != null)
             {
-                result = zl(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructMeteorEnemy(ptr, x, y, param1, param2, param3, param4);
             }
             else
             {
@@ -1241,12 +1241,12 @@ internal partial class Module1
 
     internal unsafe static void RegisterExitCallbackB()
     {
-        _atexit_m(&zk);
+        _atexit_m(&ExitCallbackB);
     }
 
     internal unsafe static int UpdateMeteorEnemy(MeteorEnemy* this_, float deltaTime, float deltaScroll)
     {
-        return aca((Entity*)this_, deltaTime, deltaScroll);
+        return UpdateEntity((Entity*)this_, deltaTime, deltaScroll);
     }
 
     internal unsafe static Entity* CreateRedShipEnemy(float x, float y, int param1, int param2, int param3, int param4)
@@ -1258,7 +1258,7 @@ internal partial class Module1
         {
             if (ptr != null)
             {
-                result = zu(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructRedShipEnemy(ptr, x, y, param1, param2, param3, param4);
             }
             else
             {
@@ -1280,12 +1280,12 @@ internal partial class Module1
 
     internal unsafe static void RegisterExitCallbackC()
     {
-        _atexit_m(&zt);
+        _atexit_m(&ExitCallbackC);
     }
 
     internal unsafe static int UpdateRedShipEnemy(RedShipEnemy* this_, float deltaTime, float deltaScroll)
     {
-        return aca((Entity*)this_, deltaTime, deltaScroll);
+        return UpdateEntity((Entity*)this_, deltaTime, deltaScroll);
     }
 
     internal unsafe static Entity* CreateMetalRingEnemy(float x, float y, int param1, int param2, int param3, int param4)
@@ -1297,7 +1297,7 @@ internal partial class Module1
         {
             if (ptr != null)
             {
-                result = aad(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructMetalRingEnemy(ptr, x, y, param1, param2, param3, param4);
             }
             else
             {
@@ -1319,12 +1319,12 @@ internal partial class Module1
 
     internal unsafe static void RegisterExitCallbackD()
     {
-        _atexit_m(&aac);
+        _atexit_m(&ExitCallbackD);
     }
 
     internal unsafe static int UpdateMetalRingEnemy(MetalRingEnemy* this_, float deltaTime, float deltaScroll)
     {
-        return aca((Entity*)this_, deltaTime, deltaScroll);
+        return UpdateEntity((Entity*)this_, deltaTime, deltaScroll);
     }
 
     internal unsafe static uint GetEnemyCreationCount(std.bk* this_)
@@ -1712,12 +1712,12 @@ internal partial class Module1
 
     internal unsafe static void RegisterExitCallbackE()
     {
-        _atexit_m(&aeu);
+        _atexit_m(&ExitCallbackE);
     }
 
     internal unsafe static void RegisterExitCallbackF()
     {
-        _atexit_m(&afm);
+        _atexit_m(&ExitCallbackF);
     }
 
     /// <summary>
@@ -1775,7 +1775,7 @@ internal partial class Module1
 
     internal unsafe static int WinMain(void* hInst, void* hPrev, sbyte* Cmd, int nShow)
     {
-        return _WinMain((void*)no, hInst, hPrev, Cmd, nShow);
+        return _WinMain((void*)gameMainPointer, hInst, hPrev, Cmd, nShow);
     }
 
     internal unsafe static void ReleaseCiList(std.ci* this_)
@@ -1908,7 +1908,7 @@ internal partial class Module1
             }
         }
 
-        return aca((Entity*)this_, deltaTime, deltaScroll);
+        return UpdateEntity((Entity*)this_, deltaTime, deltaScroll);
     }
 
     internal unsafe static int SeekFileSafeG(_iobuf* f, long off, int whence)
@@ -2047,13 +2047,13 @@ internal partial class Module1
             return _result;
         }
 
-        acc((Entity*)this_, _result, scale);
+        GetEntityBounds((Entity*)this_, _result, scale);
         return _result;
     }
 
     internal unsafe static void ReleaseSimpleEntity(SimpleEntity* this_)
     {
-        abu((Entity*)this_);
+        ReleaseEntity((Entity*)this_);
     }
 
     internal unsafe static void SpriteNoOp(Sprite* this_)
@@ -2067,107 +2067,107 @@ internal partial class Module1
 
     internal unsafe static void RegisterExitCallbackG()
     {
-        _atexit_m(&aja);
+        _atexit_m(&ExitCallbackG);
     }
 
     internal unsafe static void RegisterExitCallbackH()
     {
-        _atexit_m(&ajc);
+        _atexit_m(&ExitCallbackH);
     }
 
     internal unsafe static void RegisterExitCallbackI()
     {
-        _atexit_m(&ajh);
+        _atexit_m(&ExitCallbackI);
     }
 
     internal unsafe static void RegisterExitCallbackJ()
     {
-        _atexit_m(&ajj);
+        _atexit_m(&ExitCallbackJ);
     }
 
     internal unsafe static void RegisterExitCallbackK()
     {
-        _atexit_m(&ajl);
+        _atexit_m(&ExitCallbackK);
     }
 
     internal unsafe static void RegisterExitCallbackL()
     {
-        _atexit_m(&ajn);
+        _atexit_m(&ExitCallbackL);
     }
 
     internal unsafe static void RegisterExitCallbackM()
     {
-        _atexit_m(&ajs);
+        _atexit_m(&ExitCallbackM);
     }
 
     internal unsafe static void RegisterExitCallbackN()
     {
-        _atexit_m(&aju);
+        _atexit_m(&ExitCallbackN);
     }
 
     internal unsafe static void RegisterExitCallbackO()
     {
-        _atexit_m(&ajz);
+        _atexit_m(&ExitCallbackO);
     }
 
     internal unsafe static void RegisterExitCallbackP()
     {
-        _atexit_m(&akb);
+        _atexit_m(&ExitCallbackP);
     }
 
     internal unsafe static void RegisterExitCallbackQ()
     {
-        _atexit_m(&akg);
+        _atexit_m(&ExitCallbackQ);
     }
 
     internal unsafe static void RegisterExitCallbackR()
     {
-        _atexit_m(&aki);
+        _atexit_m(&ExitCallbackR);
     }
 
     internal unsafe static void RegisterExitCallbackS()
     {
-        _atexit_m(&akk);
+        _atexit_m(&ExitCallbackS);
     }
 
     internal unsafe static void RegisterExitCallbackT()
     {
-        _atexit_m(&akm);
+        _atexit_m(&ExitCallbackT);
     }
 
     internal unsafe static void RegisterExitCallbackU()
     {
-        _atexit_m(&akr);
+        _atexit_m(&ExitCallbackU);
     }
 
     internal unsafe static void RegisterExitCallbackV()
     {
-        _atexit_m(&akt);
+        _atexit_m(&ExitCallbackV);
     }
 
     internal unsafe static void RegisterExitCallbackW()
     {
-        _atexit_m(&aky);
+        _atexit_m(&ExitCallbackW);
     }
 
     internal unsafe static void RegisterExitCallbackX()
     {
-        _atexit_m(&ala);
+        _atexit_m(&ExitCallbackX);
     }
 
     internal unsafe static void RegisterExitCallbackY()
     {
-        _atexit_m(&alf);
+        _atexit_m(&ExitCallbackY);
     }
 
     internal unsafe static void RegisterExitCallbackZ()
     {
-        _atexit_m(&alh);
+        _atexit_m(&ExitCallbackZ);
     }
 
     internal unsafe static void ReleaseSpriteQueue(std.di* this_)
     {
-        anm((std.dl*)this_);
+        DestroyAnimDeque((std.dl*)this_);
     }
 
     internal unsafe static void ReleaseAnimFrame(AnimFrame* this_)
@@ -2188,7 +2188,7 @@ internal partial class Module1
             uint num2 = (uint)(*(int*)((byte*)this_ + 60));
             if (num2 != 0)
             {
-                aly((Animation*)num2, (std.dj*)num, dst, x, y);
+                DrawAnimationFrame((Animation*)num2, (std.dj*)num, dst, x, y);
             }
             else if (*(int*)GetBitmapSlotAt((std.dj*)num, 0u) != 0)
             {
@@ -2212,7 +2212,7 @@ internal partial class Module1
         Sprite* ptr = (Sprite*)((byte*)this_ + 80);
         while (*(int*)ptr != 0)
         {
-            ank((std.dl*)((byte*)this_ + 64));
+            PopAnimDeque((std.dl*)((byte*)this_ + 64));
         }
     }
 
@@ -2240,7 +2240,7 @@ internal partial class Module1
         return (AnimFrame*)((int)(num3 * 48) + *(int*)((byte*)this_ + 4));
     }
 
-    internal unsafe static void ReleaseAnimQueue(std.ae* this_)
+    internal unsafe static void ReleaseAnimFrameList(std.ae* this_)
     {
         ClearAnimFrames(this_);
     }
@@ -2250,7 +2250,7 @@ internal partial class Module1
     /// frames when they are enough, copy into existing frames and construct the rest when capacity
     /// allows, or free everything and reallocate.
     /// </summary>
-    internal unsafe static std.ae* AssignAnimQueue(std.ae* this_, std.ae* _Right)
+    internal unsafe static std.ae* AssignAnimFrameList(std.ae* this_, std.ae* _Right)
     {
         if ((IntPtr)this_ != (IntPtr)_Right)
         {
@@ -2266,7 +2266,7 @@ internal partial class Module1
             // An empty right-hand list just clears this one.
             if (num2 == 0)
             {
-                amy(this_);
+                EraseAnimFrames(this_);
             }
             else
             {
@@ -2286,7 +2286,7 @@ internal partial class Module1
                     // When the source has no more frames than this list, it copies over the front
                     // and destroys the leftover tail. End is then reset to begin + source
                     // count·48.
-                    AnimFrame* ptr = aol((AnimFrame*)num, (AnimFrame*)num3, (AnimFrame*)num5);
+                    AnimFrame* ptr = CopyAnimFrames((AnimFrame*)num, (AnimFrame*)num3, (AnimFrame*)num5);
                     ReleaseAnimFrameRange(this_, ptr, (AnimFrame*)*(int*)((byte*)this_ + 8));
                     uint num7 = (uint)(*(int*)((byte*)_Right + 4));
                     int num8;
@@ -2320,8 +2320,8 @@ internal partial class Module1
                         // Copies the first count frames over the live ones and constructs the rest
                         // in the spare capacity. End is set to the end of the constructed tail.
                         AnimFrame* ptr2 = (AnimFrame*)(GetAnimFrameCount(this_) * 48 + num);
-                        aol((AnimFrame*)num, ptr2, (AnimFrame*)num5);
-                        *(int*)((byte*)this_ + 8) = (int)aom(this_, ptr2, (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 8));
+                        CopyAnimFrames((AnimFrame*)num, ptr2, (AnimFrame*)num5);
+                        *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies(this_, ptr2, (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 8));
                     }
                     else
                     {
@@ -2336,7 +2336,7 @@ internal partial class Module1
 
                         if (ReserveAnimFrames(this_, GetAnimFrameCount(_Right)))
                         {
-                            *(int*)((byte*)this_ + 8) = (int)aom(this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
+                            *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies(this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
                         }
                     }
                 }
@@ -2432,10 +2432,10 @@ internal partial class Module1
         // bytes, which still fits in 32 bits; anything larger goes to the length-error path.
         if (89478485u < _Capacity)
         {
-            anu();
+            ThrowAnimFramesTooLong();
         }
 
-        AnimFrame* ptr = anv((std.AssignmentSlot*)this_, _Capacity);
+        AnimFrame* ptr = AllocateAnimFrames((std.AssignmentSlot*)this_, _Capacity);
         *(int*)((byte*)this_ + 4) = (int)ptr;
         *(int*)((byte*)this_ + 8) = (int)ptr;
         *(int*)((byte*)this_ + 12) = (int)((int)_Capacity * 48 + (byte*)ptr);
@@ -2486,7 +2486,7 @@ internal partial class Module1
             Animation* ptr = (Animation*)*(int*)((byte*)this_ + 8);
             for (Animation* ptr2 = (Animation*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (Animation*)((byte*)ptr2 + 60))
             {
-                ape((std.DataMarker*)this_, ptr2);
+                DestroyAnimationAt((std.DataMarker*)this_, ptr2);
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -2545,7 +2545,7 @@ internal partial class Module1
     {
         for (Animation* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (Animation*)((byte*)ptr + 60))
         {
-            ape((std.DataMarker*)this_, ptr);
+            DestroyAnimationAt((std.DataMarker*)this_, ptr);
         }
     }
 
@@ -2647,7 +2647,7 @@ internal partial class Module1
             Animation* ptr6 = (Animation*)((byte*)_Val + 57);
             do
             {
-                AssignAnimQueue((std.ae*)_First, (std.ae*)_Val);
+                AssignAnimFrameList((std.ae*)_First, (std.ae*)_Val);
                 AssignString((std.ValueWrapper*)((byte*)_First + 16), (std.ValueWrapper*)ptr);
                 *((byte*)_First + 44) = (byte)((sbyte*)ptr2)[0];
                 *(float*)((byte*)_First + 48) = *(float*)ptr3;
@@ -2697,7 +2697,7 @@ internal partial class Module1
         {
             if (_Ptr != null)
             {
-                amv(_Ptr, _Val);
+                ConstructAnimationCopy(_Ptr, _Val);
             }
 
             flag = true;
@@ -2739,7 +2739,7 @@ internal partial class Module1
         {
             do
             {
-                AssignAnimQueue((std.ae*)_Dest, (std.ae*)_First);
+                AssignAnimFrameList((std.ae*)_Dest, (std.ae*)_First);
                 AssignString((std.ValueWrapper*)((byte*)_Dest + 16), (std.ValueWrapper*)((byte*)_First + 16));
                 *((byte*)_Dest + 44) = (byte)((sbyte*)_First)[44];
                 *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_First + 48);
@@ -2789,7 +2789,7 @@ internal partial class Module1
             {
                 _Last = (Animation*)((byte*)_Last - 60);
                 _Dest = (Animation*)((byte*)_Dest - 60);
-                AssignAnimQueue((std.ae*)_Dest, (std.ae*)_Last);
+                AssignAnimFrameList((std.ae*)_Dest, (std.ae*)_Last);
                 AssignString((std.ValueWrapper*)((byte*)_Dest + 16), (std.ValueWrapper*)((byte*)_Last + 16));
                 *((byte*)_Dest + 44) = (byte)((sbyte*)_Last)[44];
                 *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_Last + 48);
