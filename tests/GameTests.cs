@@ -38,13 +38,13 @@ public unsafe class GameTests
     static void MakeString(byte* slot, string text)
     {
         IntPtr chars = Marshal.StringToHGlobalAnsi(text);
-        Module1.ConstructString((std.ValueWrapper*)slot, (sbyte*)chars);
+        Module1.ConstructString((std.basic_string*)slot, (sbyte*)chars);
         Marshal.FreeHGlobal(chars);
     }
 
     static string Text(byte* slot)
     {
-        return new string(Module1.GetStringChars((std.ValueWrapper*)slot));
+        return new string(Module1.GetStringChars((std.basic_string*)slot));
     }
 
     // 48-byte frames: a float at 0, a bitmap index at 16, a string at 20.
@@ -161,16 +161,16 @@ public unsafe class GameTests
     public void ListCountsAndIndexingInAndOutOfRange()
     {
         byte* list = Block(16);
-        Assert.Equal(0u, Module1.GetEnemyCreationCount((std.bk*)list));
+        Assert.Equal(0u, Module1.GetEnemyCreationCount((std.EnemyCreationList*)list));
         byte* entries = Block(3 * 32);
         SetList(list, entries, 3, 3, 32);
-        Assert.Equal(3u, Module1.GetEnemyCreationCount((std.bk*)list));
-        Assert.Equal((IntPtr)(entries + 64), (IntPtr)Module1.GetEnemyCreationAt((std.bk*)list, 2));
-        Assert.Equal((IntPtr)(entries + 96), (IntPtr)Module1.GetEnemyCreationAt((std.bk*)list, 3));
+        Assert.Equal(3u, Module1.GetEnemyCreationCount((std.EnemyCreationList*)list));
+        Assert.Equal((IntPtr)(entries + 64), (IntPtr)Module1.GetEnemyCreationAt((std.EnemyCreationList*)list, 2));
+        Assert.Equal((IntPtr)(entries + 96), (IntPtr)Module1.GetEnemyCreationAt((std.EnemyCreationList*)list, 3));
         SetList(list, entries, 5, 5, 12);
-        Assert.Equal(5u, Module1.GetTouchEntryCount((std.bb*)list));
+        Assert.Equal(5u, Module1.GetTouchEntryCount((std.TouchEntryList*)list));
         SetList(list, entries, 2, 2, 48);
-        Assert.Equal(2u, Module1.GetAnimFrameCount((std.ae*)list));
+        Assert.Equal(2u, Module1.GetAnimFrameCount((std.AnimFrameList*)list));
 
         byte* animation = Block(60);
         Assert.True(Module1.GetAnimationFrameAt((Animation*)animation) == null);
@@ -187,7 +187,7 @@ public unsafe class GameTests
         MakeString(entries, "a");
         MakeString(entries + 32, "b");
         SetList(list, entries, 2, 2, 32);
-        Module1.ClearEnemyCreationList((std.bk*)list);
+        Module1.ClearEnemyCreationList((std.EnemyCreationList*)list);
         Assert.Equal("", Text(entries + 32));
         Assert.Equal(0, *(int*)(list + 4) | *(int*)(list + 8) | *(int*)(list + 12));
 
@@ -195,7 +195,7 @@ public unsafe class GameTests
         SetList(animations, Frames(1, 1f), 1, 1, 48);
         MakeString(animations + 16, "walk");
         SetList(list, animations, 1, 1, 60);
-        Module1.ClearAnimationList((std.dk*)list);
+        Module1.ClearAnimationList((std.AnimationList*)list);
         Assert.Equal("", Text(animations + 16));
         Assert.Equal(0, *(int*)(animations + 4));
         Assert.Equal(0, *(int*)(list + 4));
@@ -254,13 +254,13 @@ public unsafe class GameTests
 
         // Enough live frames: copied over, the tail destroyed.
         SetList(left, Frames(3, 1f, 2f, 3f), 3, 3, 48);
-        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)right);
+        Module1.AssignAnimFrameList((std.AnimFrameList*)left, (std.AnimFrameList*)right);
         Assert.Equal(2, Count(left, 48));
         Assert.Equal("f6", Text((byte*)*(int*)(left + 4) + 68));
 
         // Room in the capacity: one copied over, one constructed.
         SetList(left, Frames(3, 1f), 1, 3, 48);
-        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)right);
+        Module1.AssignAnimFrameList((std.AnimFrameList*)left, (std.AnimFrameList*)right);
         Assert.Equal(2, Count(left, 48));
         Assert.Equal(6f, *(float*)((byte*)*(int*)(left + 4) + 48));
         Assert.Equal("f6", Text((byte*)*(int*)(left + 4) + 68));
@@ -268,16 +268,16 @@ public unsafe class GameTests
         // No room: freed and reallocated.
         byte* small = Frames(1, 1f);
         SetList(left, small, 1, 1, 48);
-        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)right);
+        Module1.AssignAnimFrameList((std.AnimFrameList*)left, (std.AnimFrameList*)right);
         Assert.NotEqual((int)small, *(int*)(left + 4));
         Assert.Equal(2, Count(left, 48));
         Assert.Equal("f5", Text((byte*)*(int*)(left + 4) + 20));
 
         // An empty right-hand list empties this one.
-        Module1.AssignAnimFrameList((std.ae*)left, (std.ae*)Block(16));
+        Module1.AssignAnimFrameList((std.AnimFrameList*)left, (std.AnimFrameList*)Block(16));
         Assert.Equal(0, Count(left, 48));
 
-        Assert.False(Module1.ReserveAnimFrames((std.ae*)left, 0));
+        Assert.False(Module1.ReserveAnimFrames((std.AnimFrameList*)left, 0));
         Assert.Equal(0, *(int*)(left + 4) | *(int*)(left + 8) | *(int*)(left + 12));
     }
 
@@ -368,7 +368,7 @@ public unsafe class GameTests
         Assert.Equal(0, *(int*)(sprite + 80));
         Assert.Equal(0, *(int*)(sprite + 76));
         Assert.Equal(new[] { "anim1", "anim2", "", "" }, new[] { Text((byte*)map[1]), Text((byte*)map[2]), Text((byte*)map[3]), Text((byte*)map[0]) });
-        Module1.ReleaseSpriteQueue((std.di*)(sprite + 64));
+        Module1.ReleaseSpriteQueue((std.AnimQueue*)(sprite + 64));
         Assert.Equal(0, *(int*)(sprite + 68));
     }
 
@@ -386,7 +386,7 @@ public unsafe class GameTests
     [Fact]
     public void ModuleRegistrationKeepsItsCountBalancedWhenAStepThrows()
     {
-        b.LanguageSupport languageSupport;
+        CrtImplementationDetails.LanguageSupport languageSupport;
         Module1.AllocHandleStorage(&languageSupport);
         __enative_startup_state state = Module1.__native_startup_state;
         int count = Module1.moduleCount;

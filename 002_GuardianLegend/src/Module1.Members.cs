@@ -93,7 +93,7 @@ internal partial class Module1
     /// <summary>
     /// The module's registration steps, each with the message used if it throws.
     /// </summary>
-    internal unsafe static void InitializeModule(b.LanguageSupport* this_)
+    internal unsafe static void InitializeModule(CrtImplementationDetails.LanguageSupport* this_)
     {
         InitializeDefaultDomainStep(this_);
         SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load during appdomain initialization.\n");
@@ -312,7 +312,7 @@ internal partial class Module1
     /// Draws the animation's current frame: bitmap index at 16 of the frame, offset by the ints at
     /// 4 and 8, flipped across by the byte at 12 and upside down by the byte at 13.
     /// </summary>
-    internal unsafe static void DrawAnimationFrame(Animation* this_, std.dj* bitmaps, BITMAP* dst, int x, int y)
+    internal unsafe static void DrawAnimationFrame(Animation* this_, std.BitmapList* bitmaps, BITMAP* dst, int x, int y)
     {
         AnimFrame* frame = GetAnimationFrameAt(this_);
         if (frame != null)
@@ -344,7 +344,7 @@ internal partial class Module1
     /// <summary>
     /// Takes the first entry off the queue (one entry a block) and lowers the count at 16.
     /// </summary>
-    internal unsafe static void PopAnimDeque(std.dl* this_)
+    internal unsafe static void PopAnimDeque(std.AnimDeque* this_)
     {
         uint count = *(uint*)((byte*)this_ + 16);
         if (count != 0)
@@ -359,7 +359,7 @@ internal partial class Module1
     /// <summary>
     /// Releases the queue: its entries, their blocks and the block map.
     /// </summary>
-    internal unsafe static void DestroyAnimDeque(std.dl* this_)
+    internal unsafe static void DestroyAnimDeque(std.AnimDeque* this_)
     {
         while (*(int*)((byte*)this_ + 16) != 0)
         {
@@ -381,7 +381,7 @@ internal partial class Module1
     /// <summary>
     /// Empties the frame list and keeps its storage.
     /// </summary>
-    internal unsafe static void EraseAnimFrames(std.ae* this_)
+    internal unsafe static void EraseAnimFrames(std.AnimFrameList* this_)
     {
         ReleaseAnimFrameRange(this_, (AnimFrame*)*(int*)((byte*)this_ + 4), (AnimFrame*)*(int*)((byte*)this_ + 8));
         *(int*)((byte*)this_ + 8) = *(int*)((byte*)this_ + 4);
@@ -395,11 +395,11 @@ internal partial class Module1
     /// <summary>
     /// Copies frames into raw memory, constructing each, and returns the end of the copies.
     /// </summary>
-    internal unsafe static AnimFrame* ConstructAnimFrameCopies(std.ae* this_, AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest)
+    internal unsafe static AnimFrame* ConstructAnimFrameCopies(std.AnimFrameList* this_, AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest)
     {
         for (; (IntPtr)_First != (IntPtr)_Last; _First = (AnimFrame*)((byte*)_First + 48))
         {
-            ConstructAnimFrameAt((std.AssignmentSlot*)this_, _Dest, _First);
+            ConstructAnimFrameAt((std.AnimFrameAllocator*)this_, _Dest, _First);
             _Dest = (AnimFrame*)((byte*)_Dest + 48);
         }
 
@@ -411,7 +411,7 @@ internal partial class Module1
         throw new InvalidOperationException("vector<T> too long");
     }
 
-    internal unsafe static AnimFrame* AllocateAnimFrames(std.AssignmentSlot* this_, uint _Count)
+    internal unsafe static AnimFrame* AllocateAnimFrames(std.AnimFrameAllocator* this_, uint _Count)
     {
         return (AnimFrame*)@new(_Count * 48u);
     }
@@ -419,10 +419,10 @@ internal partial class Module1
     /// <summary>
     /// Destroys one 60-byte Animation in place: its frame list, then its string at 16.
     /// </summary>
-    internal unsafe static void DestroyAnimationAt(std.DataMarker* this_, Animation* _Ptr)
+    internal unsafe static void DestroyAnimationAt(std.AnimationAllocator* this_, Animation* _Ptr)
     {
-        ClearAnimFrames((std.ae*)_Ptr);
-        DestroyString((std.ValueWrapper*)((byte*)_Ptr + 16));
+        ClearAnimFrames((std.AnimFrameList*)_Ptr);
+        DestroyString((std.basic_string*)((byte*)_Ptr + 16));
     }
 
     /// <summary>
@@ -430,12 +430,12 @@ internal partial class Module1
     /// </summary>
     internal unsafe static Animation* ConstructAnimationCopy(Animation* this_, Animation* _Right)
     {
-        if (ReserveAnimFrames((std.ae*)this_, GetAnimFrameCount((std.ae*)_Right)))
+        if (ReserveAnimFrames((std.AnimFrameList*)this_, GetAnimFrameCount((std.AnimFrameList*)_Right)))
         {
-            *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies((std.ae*)this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
+            *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies((std.AnimFrameList*)this_, (AnimFrame*)*(int*)((byte*)_Right + 4), (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 4));
         }
 
-        ConstructString((std.ValueWrapper*)((byte*)this_ + 16), (std.ValueWrapper*)((byte*)_Right + 16));
+        ConstructString((std.basic_string*)((byte*)this_ + 16), (std.basic_string*)((byte*)_Right + 16));
         *((byte*)this_ + 44) = *((byte*)_Right + 44);
         *(float*)((byte*)this_ + 48) = *(float*)((byte*)_Right + 48);
         *(int*)((byte*)this_ + 52) = *(int*)((byte*)_Right + 52);

@@ -14,28 +14,28 @@ internal partial class Module1
     internal static int exitHandled;
 
     [FixedAddressValueType]
-    internal static b.Progress.State dxState;
+    internal static CrtImplementationDetails.Progress.State dxState;
 
     [FixedAddressValueType]
     internal static bool appDomainUnloading;
 
     [FixedAddressValueType]
-    internal static b.Progress.State ecState;
+    internal static CrtImplementationDetails.Progress.State ecState;
 
     [FixedAddressValueType]
     internal static int exitArmed;
 
     [FixedAddressValueType]
-    internal static b.Progress.State ehState;
+    internal static CrtImplementationDetails.Progress.State ehState;
 
     [FixedAddressValueType]
-    internal static b.Progress.State ekState;
+    internal static CrtImplementationDetails.Progress.State ekState;
 
     [FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
 
     [FixedAddressValueType]
-    internal static b.j handleSlot;
+    internal static CrtImplementationDetails.HandleSlot handleSlot;
 
     [FixedAddressValueType]
     internal unsafe static void** __onexitbegin_app_domain;
@@ -108,17 +108,17 @@ internal partial class Module1
     [DllImport("glnative", EntryPoint = "ConstructStringCopy", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* ConstructString(std.ValueWrapper* p0, std.ValueWrapper* p1);
+    public unsafe static extern std.basic_string* ConstructString(std.basic_string* p0, std.basic_string* p1);
 
     [DllImport("glnative", EntryPoint = "DestroyString", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void DestroyString(std.ValueWrapper* p0);
+    public unsafe static extern void DestroyString(std.basic_string* p0);
 
     [DllImport("glnative", EntryPoint = "GetStringChars", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte* GetStringChars(std.ValueWrapper* p0);
+    public unsafe static extern sbyte* GetStringChars(std.basic_string* p0);
 
     [DllImport("glnative", EntryPoint = "delete", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -148,7 +148,7 @@ internal partial class Module1
     [DllImport("glnative", EntryPoint = "ConstructStringChars", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* ConstructString(std.ValueWrapper* p0, sbyte* p1);
+    public unsafe static extern std.basic_string* ConstructString(std.basic_string* p0, sbyte* p1);
 
     [DllImport("glnative", EntryPoint = "new", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -204,22 +204,22 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    public unsafe static extern bool StringEquals(std.ValueWrapper* p0, sbyte* p1);
+    public unsafe static extern bool StringEquals(std.basic_string* p0, sbyte* p1);
 
     [DllImport("glnative", EntryPoint = "ConstructString", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* ConstructString(std.ValueWrapper* p0);
+    public unsafe static extern std.basic_string* ConstructString(std.basic_string* p0);
 
     [DllImport("glnative", EntryPoint = "AssignString", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* AssignString(std.ValueWrapper* p0, std.ValueWrapper* p1);
+    public unsafe static extern std.basic_string* AssignString(std.basic_string* p0, std.basic_string* p1);
 
     [DllImport("glnative", EntryPoint = "AssignStringChars", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* AssignString(std.ValueWrapper* p0, sbyte* p1);
+    public unsafe static extern std.basic_string* AssignString(std.basic_string* p0, sbyte* p1);
 
     [DllImport("glnative", EntryPoint = "fclose", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -356,102 +356,102 @@ internal partial class Module1
     [DllImport("glnative", EntryPoint = "DestroyInputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void DestroyInputFile(std.ac* p0);
+    public unsafe static extern void DestroyInputFile(std.ifstream* p0);
 
     [DllImport("glnative", EntryPoint = "DestroyOutputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void DestroyOutputFile(std.ad* p0);
+    public unsafe static extern void DestroyOutputFile(std.ofstream* p0);
 
     [DllImport("glnative", EntryPoint = "SetStreamState", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void SetStreamState(std.aa* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+    public unsafe static extern void SetStreamState(std.ios* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
 
     [DllImport("glnative", EntryPoint = "GetStreamBuffer", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.z* GetStreamBuffer(std.aa* p0);
+    public unsafe static extern std.streambuf* GetStreamBuffer(std.ios* p0);
 
     [DllImport("glnative", EntryPoint = "ConstructLocale", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ab* ConstructLocale(std.ab* p0);
+    public unsafe static extern std.locale* ConstructLocale(std.locale* p0);
 
     [DllImport("glnative", EntryPoint = "ReadValueInt", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.w* ReadValue(std.w* p0, int* p1);
+    public unsafe static extern std.istream* ReadValue(std.istream* p0, int* p1);
 
     [DllImport("glnative", EntryPoint = "ReadValueFloat", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.w* ReadValue(std.w* p0, float* p1);
+    public unsafe static extern std.istream* ReadValue(std.istream* p0, float* p1);
 
     [DllImport("glnative", EntryPoint = "ConstructInputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ac* ConstructInputFile(std.ac* p0, int p1);
+    public unsafe static extern std.ifstream* ConstructInputFile(std.ifstream* p0, int p1);
 
     [DllImport("glnative", EntryPoint = "OpenInputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void OpenInputFile(std.ac* p0, sbyte* p1, int p2, int p3);
+    public unsafe static extern void OpenInputFile(std.ifstream* p0, sbyte* p1, int p2, int p3);
 
     [DllImport("glnative", EntryPoint = "CloseInputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void CloseInputFile(std.ac* p0);
+    public unsafe static extern void CloseInputFile(std.ifstream* p0);
 
     [DllImport("glnative", EntryPoint = "ConstructOutputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ad* ConstructOutputFile(std.ad* p0, int p1);
+    public unsafe static extern std.ofstream* ConstructOutputFile(std.ofstream* p0, int p1);
 
     [DllImport("glnative", EntryPoint = "OpenOutputFile", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void OpenOutputFile(std.ad* p0, sbyte* p1, int p2, int p3);
+    public unsafe static extern void OpenOutputFile(std.ofstream* p0, sbyte* p1, int p2, int p3);
 
     [DllImport("glnative", EntryPoint = "PutChar", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int PutChar(std.z* p0, sbyte p1);
+    public unsafe static extern int PutChar(std.streambuf* p0, sbyte p1);
 
     [DllImport("glnative", EntryPoint = "LockBuffer", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void LockBuffer(std.z* p0);
+    public unsafe static extern void LockBuffer(std.streambuf* p0);
 
     [DllImport("glnative", EntryPoint = "UnlockBuffer", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void UnlockBuffer(std.z* p0);
+    public unsafe static extern void UnlockBuffer(std.streambuf* p0);
 
     [DllImport("glnative", EntryPoint = "GetLocale", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ab* GetLocale(std.aa* p0);
+    public unsafe static extern std.locale* GetLocale(std.ios* p0);
 
     [DllImport("glnative", EntryPoint = "DestroyLocale", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void DestroyLocale(std.ab* p0);
+    public unsafe static extern void DestroyLocale(std.locale* p0);
 
     [DllImport("glnative", EntryPoint = "WriteChars", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int WriteChars(std.z* p0, sbyte* p1, int p2);
+    public unsafe static extern int WriteChars(std.streambuf* p0, sbyte* p1, int p2);
 
     [DllImport("glnative", EntryPoint = "GetFillChar", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte GetFillChar(std.aa* p0);
+    public unsafe static extern sbyte GetFillChar(std.ios* p0);
 
     [DllImport("glnative", EntryPoint = "SwapStrings", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void SwapStrings(std.ValueWrapper* p0, std.ValueWrapper* p1);
+    public unsafe static extern void SwapStrings(std.basic_string* p0, std.basic_string* p1);
 
     [DllImport("glnative", EntryPoint = "_time64", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -620,18 +620,18 @@ internal partial class Module1
     [DllImport("glnative", EntryPoint = "ConcatStringsChars", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* ConcatStrings(std.ValueWrapper* p0, std.ValueWrapper* p1, sbyte* p2);
+    public unsafe static extern std.basic_string* ConcatStrings(std.basic_string* p0, std.basic_string* p1, sbyte* p2);
 
     [DllImport("glnative", EntryPoint = "ConcatStrings", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.ValueWrapper* ConcatStrings(std.ValueWrapper* p0, std.ValueWrapper* p1, std.ValueWrapper* p2);
+    public unsafe static extern std.basic_string* ConcatStrings(std.basic_string* p0, std.basic_string* p1, std.basic_string* p2);
 
     [DllImport("glnative", EntryPoint = "StringEquals", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    public unsafe static extern bool StringEquals(std.ValueWrapper* p0, std.ValueWrapper* p1);
+    public unsafe static extern bool StringEquals(std.basic_string* p0, std.basic_string* p1);
 
     [DllImport("glnative", EntryPoint = "_WinMain", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -673,17 +673,17 @@ internal partial class Module1
     [DllImport("glnative", EntryPoint = "ReadChar", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int ReadChar(std.w* p0);
+    public unsafe static extern int ReadChar(std.istream* p0);
 
     [DllImport("glnative", EntryPoint = "ReadStringValue", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.w* ReadStringValue(std.w* p0, std.ValueWrapper* p1);
+    public unsafe static extern std.istream* ReadStringValue(std.istream* p0, std.basic_string* p1);
 
     [DllImport("glnative", EntryPoint = "ReadCharBuffer", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern std.w* ReadCharBuffer(std.w* p0, sbyte* p1);
+    public unsafe static extern std.istream* ReadCharBuffer(std.istream* p0, sbyte* p1);
 
     [DllImport("glnative", EntryPoint = "poll_joystick", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -694,7 +694,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    public unsafe static extern bool StringNotEquals(std.ValueWrapper* p0, sbyte* p1);
+    public unsafe static extern bool StringNotEquals(std.basic_string* p0, sbyte* p1);
 
     [DllImport("glnative", EntryPoint = "draw_sprite_v_flip", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -715,7 +715,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    public unsafe static extern bool StringNotEquals(std.ValueWrapper* p0, std.ValueWrapper* p1);
+    public unsafe static extern bool StringNotEquals(std.basic_string* p0, std.basic_string* p1);
 
     [DllImport("glnative", EntryPoint = "StreamAsPointer", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -789,32 +789,32 @@ internal partial class Module1
 
     internal static void ResetEhState()
     {
-        ehState = b.Progress.State.NoData;
+        ehState = CrtImplementationDetails.Progress.State.NoData;
     }
 
     internal static void ResetEcState()
     {
-        ecState = b.Progress.State.NoData;
+        ecState = CrtImplementationDetails.Progress.State.NoData;
     }
 
     internal static void ResetEkState()
     {
-        ekState = b.Progress.State.NoData;
+        ekState = CrtImplementationDetails.Progress.State.NoData;
     }
 
     internal static void ResetDxState()
     {
-        dxState = b.Progress.State.NoData;
+        dxState = CrtImplementationDetails.Progress.State.NoData;
     }
 
-    internal unsafe static void InitializeDefaultDomainStep(b.LanguageSupport* this_)
+    internal unsafe static void InitializeDefaultDomainStep(CrtImplementationDetails.LanguageSupport* this_)
     {
         SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         InitializeDefaultDomain();
     }
 
     [DebuggerStepThrough]
-    internal unsafe static void RegisterUnloadStep(b.LanguageSupport* this_)
+    internal unsafe static void RegisterUnloadStep(CrtImplementationDetails.LanguageSupport* this_)
     {
         SetGcHandleTarget((NativeCookie*)this_, "The C++ module failed to load during registration for the unload events.\n");
         RegisterUnloadHandler(OnDomainUnload);
@@ -868,7 +868,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal unsafe static void CleanupAfterFailure(b.LanguageSupport* this_, Exception innerException)
+    internal unsafe static void CleanupAfterFailure(CrtImplementationDetails.LanguageSupport* this_, Exception innerException)
     {
         try
         {
@@ -895,7 +895,7 @@ internal partial class Module1
     /// </summary>
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal unsafe static void RegisterCppModule(b.LanguageSupport* this_)
+    internal unsafe static void RegisterCppModule(CrtImplementationDetails.LanguageSupport* this_)
     {
         bool flag = false;
         RuntimeHelpers.PrepareConstrainedRegions();
@@ -938,13 +938,13 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static b.LanguageSupport* AllocHandleStorage(b.LanguageSupport* this_)
+    internal unsafe static CrtImplementationDetails.LanguageSupport* AllocHandleStorage(CrtImplementationDetails.LanguageSupport* this_)
     {
         AllocGcHandle((NativeCookie*)this_);
         return this_;
     }
 
-    internal unsafe static void FreeHandleStorage(b.LanguageSupport* this_)
+    internal unsafe static void FreeHandleStorage(CrtImplementationDetails.LanguageSupport* this_)
     {
         FreeGcHandle((NativeCookie*)this_);
     }
@@ -1041,7 +1041,7 @@ internal partial class Module1
     }
 
     [DebuggerStepThrough]
-    internal unsafe static ValueType GetHandleValue(b.j* this_)
+    internal unsafe static ValueType GetHandleValue(CrtImplementationDetails.HandleSlot* this_)
     {
         // A zero slot means no handle and returns null instead of a handle to nothing.
         uint num = (uint)(*(int*)this_);
@@ -1057,7 +1057,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]
@@ -1071,7 +1071,7 @@ internal partial class Module1
 
     internal unsafe static sbyte* GetLogicErrorMessage(std.logic_error* this_)
     {
-        return GetStringChars((std.ValueWrapper*)((byte*)this_ + 12));
+        return GetStringChars((std.basic_string*)((byte*)this_ + 12));
     }
 
     /// <summary>
@@ -1100,7 +1100,7 @@ internal partial class Module1
     /// for 12-byte entries, so 60 bytes in use gives 5. A null begin means an empty list and a
     /// count of 0.
     /// </summary>
-    internal unsafe static uint GetTouchEntryCount(std.bb* this_)
+    internal unsafe static uint GetTouchEntryCount(std.TouchEntryList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1112,7 +1112,7 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static TouchEntry* GetTouchEntryAt(std.bb* this_, uint _Pos)
+    internal unsafe static TouchEntry* GetTouchEntryAt(std.TouchEntryList* this_, uint _Pos)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         // An out-of-range index or an empty list reports through the CRT invalid-parameter
@@ -1126,7 +1126,7 @@ internal partial class Module1
         return (TouchEntry*)((int)(_Pos * 12) + *(int*)((byte*)this_ + 4));
     }
 
-    internal unsafe static uint GetLinkCount(std.bc* this_)
+    internal unsafe static uint GetLinkCount(std.EntityList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1138,7 +1138,7 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static void DeallocateTouchEntries(std.ByteBlock* this_, TouchEntry* _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateTouchEntries(std.TouchEntryAllocator* this_, TouchEntry* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
@@ -1327,7 +1327,7 @@ internal partial class Module1
         return UpdateEntity((Entity*)this_, deltaTime, deltaScroll);
     }
 
-    internal unsafe static uint GetEnemyCreationCount(std.bk* this_)
+    internal unsafe static uint GetEnemyCreationCount(std.EnemyCreationList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1341,7 +1341,7 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static EnemyCreationEntry* GetEnemyCreationAt(std.bk* this_, uint _Pos)
+    internal unsafe static EnemyCreationEntry* GetEnemyCreationAt(std.EnemyCreationList* this_, uint _Pos)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)num >> 5))
@@ -1354,14 +1354,14 @@ internal partial class Module1
 
     internal unsafe static void ReleaseEnemyCreationEntry(EnemyCreationEntry* this_)
     {
-        DestroyString((std.ValueWrapper*)this_);
+        DestroyString((std.basic_string*)this_);
     }
 
     /// <summary>
     /// Destroys the string at the head of every 32-byte entry before freeing the block. It then
     /// zeroes all three pointers so the list is empty and can be reused or cleared again.
     /// </summary>
-    internal unsafe static void ClearEnemyCreationList(std.bk* this_)
+    internal unsafe static void ClearEnemyCreationList(std.EnemyCreationList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
@@ -1369,7 +1369,7 @@ internal partial class Module1
             EnemyCreationEntry* ptr = (EnemyCreationEntry*)*(int*)((byte*)this_ + 8);
             for (EnemyCreationEntry* ptr2 = (EnemyCreationEntry*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
             {
-                DestroyString((std.ValueWrapper*)ptr2);
+                DestroyString((std.basic_string*)ptr2);
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -1380,7 +1380,7 @@ internal partial class Module1
         *(int*)((byte*)this_ + 12) = 0;
     }
 
-    internal unsafe static uint GetSpriteListCount(std.bl* this_)
+    internal unsafe static uint GetSpriteListCount(std.SpriteList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1396,7 +1396,7 @@ internal partial class Module1
     /// Writes the same pointer into _Count consecutive 4-byte slots and returns the slot just past
     /// them. A count of 0 writes nothing and returns _Ptr.
     /// </summary>
-    internal unsafe static Sprite** FillSpritePointers(std.bl* this_, Sprite** _Ptr, uint _Count, Sprite** _Val)
+    internal unsafe static Sprite** FillSpritePointers(std.SpriteList* this_, Sprite** _Ptr, uint _Count, Sprite** _Val)
     {
         Sprite** result = _Ptr;
         for (uint num = _Count; num > 0; num--)
@@ -1408,20 +1408,20 @@ internal partial class Module1
         return (Sprite**)((int)(_Count * 4) + (byte*)_Ptr);
     }
 
-    internal unsafe static void DestroyEnemyCreationRange(std.bk* this_, EnemyCreationEntry* _First, EnemyCreationEntry* _Last)
+    internal unsafe static void DestroyEnemyCreationRange(std.EnemyCreationList* this_, EnemyCreationEntry* _First, EnemyCreationEntry* _Last)
     {
         for (EnemyCreationEntry* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (EnemyCreationEntry*)((byte*)ptr + 32))
         {
-            DestroyString((std.ValueWrapper*)ptr);
+            DestroyString((std.basic_string*)ptr);
         }
     }
 
-    internal unsafe static void DeallocateEnemyCreations(std.MemoryBlock* this_, EnemyCreationEntry* _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateEnemyCreations(std.EnemyCreationAllocator* this_, EnemyCreationEntry* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal unsafe static void DeallocateSpritePointers(std.NodeRef* this_, Sprite** _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateSpritePointers(std.SpriteAllocator* this_, Sprite** _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
@@ -1439,7 +1439,7 @@ internal partial class Module1
         int offset = (int)((byte*)_Dest - (byte*)_First);
         for (EnemyCreationEntry* ptr2 = _First; (IntPtr)ptr2 != (IntPtr)_Last; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
         {
-            AssignString((std.ValueWrapper*)((byte*)ptr2 + offset), (std.ValueWrapper*)ptr2);
+            AssignString((std.basic_string*)((byte*)ptr2 + offset), (std.basic_string*)ptr2);
             *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
         }
 
@@ -1458,14 +1458,14 @@ internal partial class Module1
         while ((IntPtr)ptr2 != (IntPtr)_First)
         {
             ptr2 = (EnemyCreationEntry*)((byte*)ptr2 - 32);
-            AssignString((std.ValueWrapper*)((byte*)ptr2 + offset), (std.ValueWrapper*)ptr2);
+            AssignString((std.basic_string*)((byte*)ptr2 + offset), (std.basic_string*)ptr2);
             *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
         }
 
         return ptr;
     }
 
-    internal unsafe static Sprite** MoveSpriteRangeLeft(std.bl* this_, Sprite** _First, Sprite** _Last, Sprite** _Ptr)
+    internal unsafe static Sprite** MoveSpriteRangeLeft(std.SpriteList* this_, Sprite** _First, Sprite** _Last, Sprite** _Ptr)
     {
         // Pointer ranges are moved with memmove_s, which keeps overlapping ranges correct. The
         // returned pointer is _Ptr plus the byte count, the first slot after the moved block.
@@ -1539,7 +1539,7 @@ internal partial class Module1
         play_sample((SAMPLE*)*(int*)(*(int*)((byte*)this_ + 88) * 16 + (byte*)SoundData), 168, 128, 1000, 0);
     }
 
-    internal unsafe static void ClearEntityList(std.bc* this_)
+    internal unsafe static void ClearEntityList(std.EntityList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
@@ -1552,7 +1552,7 @@ internal partial class Module1
         *(int*)((byte*)this_ + 12) = 0;
     }
 
-    internal unsafe static Entity** FillEntityPointers(std.bc* this_, Entity** _Ptr, uint _Count, Entity** _Val)
+    internal unsafe static Entity** FillEntityPointers(std.EntityList* this_, Entity** _Ptr, uint _Count, Entity** _Val)
     {
         Entity** result = _Ptr;
         for (uint num = _Count; num > 0; num--)
@@ -1564,12 +1564,12 @@ internal partial class Module1
         return (Entity**)((int)(_Count * 4) + (byte*)_Ptr);
     }
 
-    internal unsafe static void ReleaseEntityBuffer(std.BranchMarker* this_, Entity** _Ptr, uint __unnamed001)
+    internal unsafe static void ReleaseEntityBuffer(std.EntityAllocator* this_, Entity** _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal unsafe static Entity** MoveEntityRangeLeft(std.bc* this_, Entity** _First, Entity** _Last, Entity** _Ptr)
+    internal unsafe static Entity** MoveEntityRangeLeft(std.EntityList* this_, Entity** _First, Entity** _Last, Entity** _Ptr)
     {
         uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
@@ -1619,7 +1619,7 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static int LoadGameEngineFile(GameEngine* this_, std.ValueWrapper* fileName)
+    internal unsafe static int LoadGameEngineFile(GameEngine* this_, std.basic_string* fileName)
     {
         DestroyString(fileName);
         return 0;
@@ -1726,7 +1726,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void* DestroyCreationTable(CreationTable* this_, uint __unnamed001)
     {
-        ClearEnemyCreationList((std.bk*)this_);
+        ClearEnemyCreationList((std.EnemyCreationList*)this_);
         if ((__unnamed001 & 1) != 0)
         {
             delete(this_);
@@ -1778,12 +1778,12 @@ internal partial class Module1
         return _WinMain((void*)gameMainPointer, hInst, hPrev, Cmd, nShow);
     }
 
-    internal unsafe static void ReleaseCiList(std.ci* this_)
+    internal unsafe static void ReleaseStringList(std.StringList* this_)
     {
-        ClearCiList(this_);
+        ClearStringList(this_);
     }
 
-    internal unsafe static uint GetCiCount(std.ci* this_)
+    internal unsafe static uint GetStringCount(std.StringList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1799,13 +1799,13 @@ internal partial class Module1
     /// Destroys each 28-byte string before freeing the buffer and zeroing the pointers, so the list
     /// is empty afterwards.
     /// </summary>
-    internal unsafe static void ClearCiList(std.ci* this_)
+    internal unsafe static void ClearStringList(std.StringList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
         {
-            std.ValueWrapper* ptr = (std.ValueWrapper*)*(int*)((byte*)this_ + 8);
-            for (std.ValueWrapper* ptr2 = (std.ValueWrapper*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (std.ValueWrapper*)((byte*)ptr2 + 28))
+            std.basic_string* ptr = (std.basic_string*)*(int*)((byte*)this_ + 8);
+            for (std.basic_string* ptr2 = (std.basic_string*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (std.basic_string*)((byte*)ptr2 + 28))
             {
                 DestroyString(ptr2);
             }
@@ -1818,15 +1818,15 @@ internal partial class Module1
         *(int*)((byte*)this_ + 12) = 0;
     }
 
-    internal unsafe static void DestroyStringRange(std.ci* this_, std.ValueWrapper* _First, std.ValueWrapper* _Last)
+    internal unsafe static void DestroyStringRange(std.StringList* this_, std.basic_string* _First, std.basic_string* _Last)
     {
-        for (std.ValueWrapper* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (std.ValueWrapper*)((byte*)ptr + 28))
+        for (std.basic_string* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (std.basic_string*)((byte*)ptr + 28))
         {
             DestroyString(ptr);
         }
     }
 
-    internal unsafe static void DeallocateStrings(std.CellHandle* this_, std.ValueWrapper* _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateStrings(std.StringAllocator* this_, std.basic_string* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
@@ -1835,15 +1835,15 @@ internal partial class Module1
     /// Walks backward in 28-byte steps and swaps, not copies, each string into place. The source is
     /// left holding the old destination contents and must still be destroyed or overwritten.
     /// </summary>
-    internal unsafe static std.ValueWrapper* MoveStringRangeBack(std.ValueWrapper* _First, std.ValueWrapper* _Last, std.ValueWrapper* _Dest)
+    internal unsafe static std.basic_string* MoveStringRangeBack(std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Dest)
     {
-        std.ValueWrapper* ptr = (std.ValueWrapper*)((byte*)_Dest - ((byte*)_Last - (byte*)_First) / 28 * 28);
+        std.basic_string* ptr = (std.basic_string*)((byte*)_Dest - ((byte*)_Last - (byte*)_First) / 28 * 28);
         int offset = (int)((byte*)_Dest - (byte*)_Last);
-        std.ValueWrapper* ptr2 = _Last;
+        std.basic_string* ptr2 = _Last;
         while ((IntPtr)ptr2 != (IntPtr)_First)
         {
-            ptr2 = (std.ValueWrapper*)((byte*)ptr2 - 28);
-            SwapStrings((std.ValueWrapper*)((byte*)ptr2 + offset), ptr2);
+            ptr2 = (std.basic_string*)((byte*)ptr2 - 28);
+            SwapStrings((std.basic_string*)((byte*)ptr2 + offset), ptr2);
         }
 
         return ptr;
@@ -1853,9 +1853,9 @@ internal partial class Module1
     /// A null slot is skipped and the flag still marks success. On a throw, the placement delete in
     /// the finally block does nothing, because that overload is empty.
     /// </summary>
-    internal unsafe static void ConstructStringAt(std.CellHandle* this_, std.ValueWrapper* _Ptr, std.ValueWrapper* _Val)
+    internal unsafe static void ConstructStringAt(std.StringAllocator* this_, std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        std.ValueWrapper* ptr = _Ptr;
+        std.basic_string* ptr = _Ptr;
         void* ptr2 = _Ptr;
         bool flag = false;
         try
@@ -1921,7 +1921,7 @@ internal partial class Module1
         return _fseeki64(f, off, whence);
     }
 
-    internal unsafe static void ClearStreamList(std.cu* this_)
+    internal unsafe static void ClearStreamList(std.StreamList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
@@ -1937,7 +1937,7 @@ internal partial class Module1
     /// <summary>
     /// Stream entries are 8 bytes, hence the shift by 3. 40 bytes in use means 5 entries.
     /// </summary>
-    internal unsafe static uint GetStreamCount(std.cu* this_)
+    internal unsafe static uint GetStreamCount(std.StreamList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1949,7 +1949,7 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static void ClearCvList(std.cv* this_)
+    internal unsafe static void ClearSubMapList(std.SubMapList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
@@ -1962,7 +1962,7 @@ internal partial class Module1
         *(int*)((byte*)this_ + 12) = 0;
     }
 
-    internal unsafe static uint GetCvCount(std.cv* this_)
+    internal unsafe static uint GetSubMapCount(std.SubMapList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -1974,7 +1974,7 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static SubMap** FillSubMapPointers(std.cv* this_, SubMap** _Ptr, uint _Count, SubMap** _Val)
+    internal unsafe static SubMap** FillSubMapPointers(std.SubMapList* this_, SubMap** _Ptr, uint _Count, SubMap** _Val)
     {
         SubMap** result = _Ptr;
         for (uint num = _Count; num > 0; num--)
@@ -1986,17 +1986,17 @@ internal partial class Module1
         return (SubMap**)((int)(_Count * 4) + (byte*)_Ptr);
     }
 
-    internal unsafe static void DeallocateSpeedChanges(std.WideCell* this_, SpeedChange* _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateSpeedChanges(std.SpeedChangeAllocator* this_, SpeedChange* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal unsafe static void DeallocateSubMapPointers(std.CursorHandle* this_, SubMap** _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateSubMapPointers(std.SubMapAllocator* this_, SubMap** _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal unsafe static SubMap** MoveSubMapRangeLeft(std.cv* this_, SubMap** _First, SubMap** _Last, SubMap** _Ptr)
+    internal unsafe static SubMap** MoveSubMapRangeLeft(std.SubMapList* this_, SubMap** _First, SubMap** _Last, SubMap** _Ptr)
     {
         uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
@@ -2165,14 +2165,14 @@ internal partial class Module1
         _atexit_m(&ExitCallbackZ);
     }
 
-    internal unsafe static void ReleaseSpriteQueue(std.di* this_)
+    internal unsafe static void ReleaseSpriteQueue(std.AnimQueue* this_)
     {
-        DestroyAnimDeque((std.dl*)this_);
+        DestroyAnimDeque((std.AnimDeque*)this_);
     }
 
     internal unsafe static void ReleaseAnimFrame(AnimFrame* this_)
     {
-        DestroyString((std.ValueWrapper*)((byte*)this_ + 20));
+        DestroyString((std.basic_string*)((byte*)this_ + 20));
     }
 
     /// <summary>
@@ -2188,11 +2188,11 @@ internal partial class Module1
             uint num2 = (uint)(*(int*)((byte*)this_ + 60));
             if (num2 != 0)
             {
-                DrawAnimationFrame((Animation*)num2, (std.dj*)num, dst, x, y);
+                DrawAnimationFrame((Animation*)num2, (std.BitmapList*)num, dst, x, y);
             }
-            else if (*(int*)GetBitmapSlotAt((std.dj*)num, 0u) != 0)
+            else if (*(int*)GetBitmapSlotAt((std.BitmapList*)num, 0u) != 0)
             {
-                BITMAP** ptr = GetBitmapSlotAt((std.dj*)*(int*)((byte*)this_ + 36), 0u);
+                BITMAP** ptr = GetBitmapSlotAt((std.BitmapList*)*(int*)((byte*)this_ + 36), 0u);
                 draw_sprite(dst, (BITMAP*)*(int*)ptr, x, y);
             }
         }
@@ -2200,7 +2200,7 @@ internal partial class Module1
 
     internal unsafe static void ReleaseAnimQueueEntry(AnimQueueEntry* this_)
     {
-        DestroyString((std.ValueWrapper*)this_);
+        DestroyString((std.basic_string*)this_);
     }
 
     /// <summary>
@@ -2212,7 +2212,7 @@ internal partial class Module1
         Sprite* ptr = (Sprite*)((byte*)this_ + 80);
         while (*(int*)ptr != 0)
         {
-            PopAnimDeque((std.dl*)((byte*)this_ + 64));
+            PopAnimDeque((std.AnimDeque*)((byte*)this_ + 64));
         }
     }
 
@@ -2240,7 +2240,7 @@ internal partial class Module1
         return (AnimFrame*)((int)(num3 * 48) + *(int*)((byte*)this_ + 4));
     }
 
-    internal unsafe static void ReleaseAnimFrameList(std.ae* this_)
+    internal unsafe static void ReleaseAnimFrameList(std.AnimFrameList* this_)
     {
         ClearAnimFrames(this_);
     }
@@ -2250,7 +2250,7 @@ internal partial class Module1
     /// frames when they are enough, copy into existing frames and construct the rest when capacity
     /// allows, or free everything and reallocate.
     /// </summary>
-    internal unsafe static std.ae* AssignAnimFrameList(std.ae* this_, std.ae* _Right)
+    internal unsafe static std.AnimFrameList* AssignAnimFrameList(std.AnimFrameList* this_, std.AnimFrameList* _Right)
     {
         if ((IntPtr)this_ != (IntPtr)_Right)
         {
@@ -2346,7 +2346,7 @@ internal partial class Module1
         return this_;
     }
 
-    internal unsafe static uint GetAnimFrameCount(std.ae* this_)
+    internal unsafe static uint GetAnimFrameCount(std.AnimFrameList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -2358,12 +2358,12 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static void ReleaseAnimSet(std.dk* this_)
+    internal unsafe static void ReleaseAnimSet(std.AnimationList* this_)
     {
         ClearAnimationList(this_);
     }
 
-    internal unsafe static uint GetAnimSetCount(std.dk* this_)
+    internal unsafe static uint GetAnimSetCount(std.AnimationList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -2375,7 +2375,7 @@ internal partial class Module1
         return (uint)num2;
     }
 
-    internal unsafe static Animation* GetAnimationAt(std.dk* this_, uint _Pos)
+    internal unsafe static Animation* GetAnimationAt(std.AnimationList* this_, uint _Pos)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)num) / 60))
@@ -2386,7 +2386,7 @@ internal partial class Module1
         return (Animation*)((int)(_Pos * 60) + *(int*)((byte*)this_ + 4));
     }
 
-    internal unsafe static uint GetBitmapListCount(std.dj* this_)
+    internal unsafe static uint GetBitmapListCount(std.BitmapList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         int num2 = 0;
@@ -2402,7 +2402,7 @@ internal partial class Module1
     /// Bitmap slots are 4-byte pointers, so index i lives at begin + 4·i. An out-of-range index
     /// reports through the invalid-parameter handler.
     /// </summary>
-    internal unsafe static BITMAP** GetBitmapSlotAt(std.dj* this_, uint _Pos)
+    internal unsafe static BITMAP** GetBitmapSlotAt(std.BitmapList* this_, uint _Pos)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)num >> 2))
@@ -2418,7 +2418,7 @@ internal partial class Module1
     /// list empty with no allocation.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool ReserveAnimFrames(std.ae* this_, uint _Capacity)
+    internal unsafe static bool ReserveAnimFrames(std.AnimFrameList* this_, uint _Capacity)
     {
         *(int*)((byte*)this_ + 4) = 0;
         *(int*)((byte*)this_ + 8) = 0;
@@ -2435,22 +2435,22 @@ internal partial class Module1
             ThrowAnimFramesTooLong();
         }
 
-        AnimFrame* ptr = AllocateAnimFrames((std.AssignmentSlot*)this_, _Capacity);
+        AnimFrame* ptr = AllocateAnimFrames((std.AnimFrameAllocator*)this_, _Capacity);
         *(int*)((byte*)this_ + 4) = (int)ptr;
         *(int*)((byte*)this_ + 8) = (int)ptr;
         *(int*)((byte*)this_ + 12) = (int)((int)_Capacity * 48 + (byte*)ptr);
         return true;
     }
 
-    internal unsafe static void ReleaseAnimFrameRange(std.ae* this_, AnimFrame* _First, AnimFrame* _Last)
+    internal unsafe static void ReleaseAnimFrameRange(std.AnimFrameList* this_, AnimFrame* _First, AnimFrame* _Last)
     {
         for (AnimFrame* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (AnimFrame*)((byte*)ptr + 48))
         {
-            DestroyString((std.ValueWrapper*)((byte*)ptr + 20));
+            DestroyString((std.basic_string*)((byte*)ptr + 20));
         }
     }
 
-    internal unsafe static void ClearAnimFrames(std.ae* this_)
+    internal unsafe static void ClearAnimFrames(std.AnimFrameList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
@@ -2458,7 +2458,7 @@ internal partial class Module1
             AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
             for (AnimFrame* ptr2 = (AnimFrame*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (AnimFrame*)((byte*)ptr2 + 48))
             {
-                DestroyString((std.ValueWrapper*)((byte*)ptr2 + 20));
+                DestroyString((std.basic_string*)((byte*)ptr2 + 20));
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -2469,7 +2469,7 @@ internal partial class Module1
         *(int*)((byte*)this_ + 12) = 0;
     }
 
-    internal unsafe static void DeallocateAnimFrames(std.AssignmentSlot* this_, AnimFrame* _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateAnimFrames(std.AnimFrameAllocator* this_, AnimFrame* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
@@ -2478,7 +2478,7 @@ internal partial class Module1
     /// Each 60-byte animation is destroyed in place before the block is freed, and all three
     /// pointers are then zeroed.
     /// </summary>
-    internal unsafe static void ClearAnimationList(std.dk* this_)
+    internal unsafe static void ClearAnimationList(std.AnimationList* this_)
     {
         uint num = (uint)(*(int*)((byte*)this_ + 4));
         if (num != 0)
@@ -2486,7 +2486,7 @@ internal partial class Module1
             Animation* ptr = (Animation*)*(int*)((byte*)this_ + 8);
             for (Animation* ptr2 = (Animation*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (Animation*)((byte*)ptr2 + 60))
             {
-                DestroyAnimationAt((std.DataMarker*)this_, ptr2);
+                DestroyAnimationAt((std.AnimationAllocator*)this_, ptr2);
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -2497,7 +2497,7 @@ internal partial class Module1
         *(int*)((byte*)this_ + 12) = 0;
     }
 
-    internal unsafe static BITMAP** FillBitmapPointers(std.dj* this_, BITMAP** _Ptr, uint _Count, BITMAP** _Val)
+    internal unsafe static BITMAP** FillBitmapPointers(std.BitmapList* this_, BITMAP** _Ptr, uint _Count, BITMAP** _Val)
     {
         BITMAP** result = _Ptr;
         for (uint num = _Count; num > 0; num--)
@@ -2513,7 +2513,7 @@ internal partial class Module1
     /// The iterator stores its owning list and a position. A begin pointer above the end pointer
     /// reports an invalid parameter before the iterator is filled in.
     /// </summary>
-    internal unsafe static std.dh* GetAnimFrameIterator(std.ae* this_, std.dh* _result)
+    internal unsafe static std.AnimFrameIterator* GetAnimFrameIterator(std.AnimFrameList* this_, std.AnimFrameIterator* _result)
     {
         AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 4);
         *(int*)_result = 0;
@@ -2527,7 +2527,7 @@ internal partial class Module1
         return _result;
     }
 
-    internal unsafe static std.dh* GetAnimFrameIteratorReverse(std.ae* this_, std.dh* _result)
+    internal unsafe static std.AnimFrameIterator* GetAnimFrameIteratorReverse(std.AnimFrameList* this_, std.AnimFrameIterator* _result)
     {
         AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
         *(int*)_result = 0;
@@ -2541,20 +2541,20 @@ internal partial class Module1
         return _result;
     }
 
-    internal unsafe static void DestroyAnimationRange(std.dk* this_, Animation* _First, Animation* _Last)
+    internal unsafe static void DestroyAnimationRange(std.AnimationList* this_, Animation* _First, Animation* _Last)
     {
         for (Animation* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (Animation*)((byte*)ptr + 60))
         {
-            DestroyAnimationAt((std.DataMarker*)this_, ptr);
+            DestroyAnimationAt((std.AnimationAllocator*)this_, ptr);
         }
     }
 
-    internal unsafe static void DeallocateAnimations(std.DataMarker* this_, Animation* _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateAnimations(std.AnimationAllocator* this_, Animation* _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal unsafe static void DeallocateBitmapPointers(std.DataNode* this_, BITMAP** _Ptr, uint __unnamed001)
+    internal unsafe static void DeallocateBitmapPointers(std.BitmapAllocator* this_, BITMAP** _Ptr, uint __unnamed001)
     {
         delete(_Ptr);
     }
@@ -2572,11 +2572,11 @@ internal partial class Module1
         *((byte*)this_ + 12) = (byte)((sbyte*)_Right)[12];
         *((byte*)this_ + 13) = (byte)((sbyte*)_Right)[13];
         *(int*)((byte*)this_ + 16) = *(int*)((byte*)_Right + 16);
-        ConstructString((std.ValueWrapper*)((byte*)this_ + 20), (std.ValueWrapper*)((byte*)_Right + 20));
+        ConstructString((std.basic_string*)((byte*)this_ + 20), (std.basic_string*)((byte*)_Right + 20));
         return this_;
     }
 
-    internal unsafe static BITMAP** MoveBitmapRangeLeft(std.dj* this_, BITMAP** _First, BITMAP** _Last, BITMAP** _Ptr)
+    internal unsafe static BITMAP** MoveBitmapRangeLeft(std.BitmapList* this_, BITMAP** _First, BITMAP** _Last, BITMAP** _Ptr)
     {
         uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
@@ -2624,7 +2624,7 @@ internal partial class Module1
                 *((byte*)_First + 12) = (byte)((sbyte*)ptr3)[0];
                 *((byte*)_First + 13) = (byte)((sbyte*)ptr4)[0];
                 *(int*)((byte*)_First + 16) = *(int*)ptr5;
-                AssignString((std.ValueWrapper*)((byte*)_First + 20), (std.ValueWrapper*)ptr6);
+                AssignString((std.basic_string*)((byte*)_First + 20), (std.basic_string*)ptr6);
                 _First = (AnimFrame*)((byte*)_First + 48);
             }
             while ((IntPtr)_First != (IntPtr)_Last);
@@ -2647,8 +2647,8 @@ internal partial class Module1
             Animation* ptr6 = (Animation*)((byte*)_Val + 57);
             do
             {
-                AssignAnimFrameList((std.ae*)_First, (std.ae*)_Val);
-                AssignString((std.ValueWrapper*)((byte*)_First + 16), (std.ValueWrapper*)ptr);
+                AssignAnimFrameList((std.AnimFrameList*)_First, (std.AnimFrameList*)_Val);
+                AssignString((std.basic_string*)((byte*)_First + 16), (std.basic_string*)ptr);
                 *((byte*)_First + 44) = (byte)((sbyte*)ptr2)[0];
                 *(float*)((byte*)_First + 48) = *(float*)ptr3;
                 *(int*)((byte*)_First + 52) = *(int*)ptr4;
@@ -2660,7 +2660,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void ConstructAnimFrameAt(std.AssignmentSlot* this_, AnimFrame* _Ptr, AnimFrame* _Val)
+    internal unsafe static void ConstructAnimFrameAt(std.AnimFrameAllocator* this_, AnimFrame* _Ptr, AnimFrame* _Val)
     {
         AnimFrame* ptr = _Ptr;
         void* ptr2 = _Ptr;
@@ -2683,12 +2683,12 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void DestroyAnimFrameAt(std.AssignmentSlot* this_, AnimFrame* _Ptr)
+    internal unsafe static void DestroyAnimFrameAt(std.AnimFrameAllocator* this_, AnimFrame* _Ptr)
     {
-        DestroyString((std.ValueWrapper*)((byte*)_Ptr + 20));
+        DestroyString((std.basic_string*)((byte*)_Ptr + 20));
     }
 
-    internal unsafe static void ConstructAnimationAt(std.DataMarker* this_, Animation* _Ptr, Animation* _Val)
+    internal unsafe static void ConstructAnimationAt(std.AnimationAllocator* this_, Animation* _Ptr, Animation* _Val)
     {
         Animation* ptr = _Ptr;
         void* ptr2 = _Ptr;
@@ -2723,7 +2723,7 @@ internal partial class Module1
                 *((byte*)_Dest + 12) = (byte)((sbyte*)_First)[12];
                 *((byte*)_Dest + 13) = (byte)((sbyte*)_First)[13];
                 *(int*)((byte*)_Dest + 16) = *(int*)((byte*)_First + 16);
-                AssignString((std.ValueWrapper*)((byte*)_Dest + 20), (std.ValueWrapper*)((byte*)_First + 20));
+                AssignString((std.basic_string*)((byte*)_Dest + 20), (std.basic_string*)((byte*)_First + 20));
                 _Dest = (AnimFrame*)((byte*)_Dest + 48);
                 _First = (AnimFrame*)((byte*)_First + 48);
             }
@@ -2739,8 +2739,8 @@ internal partial class Module1
         {
             do
             {
-                AssignAnimFrameList((std.ae*)_Dest, (std.ae*)_First);
-                AssignString((std.ValueWrapper*)((byte*)_Dest + 16), (std.ValueWrapper*)((byte*)_First + 16));
+                AssignAnimFrameList((std.AnimFrameList*)_Dest, (std.AnimFrameList*)_First);
+                AssignString((std.basic_string*)((byte*)_Dest + 16), (std.basic_string*)((byte*)_First + 16));
                 *((byte*)_Dest + 44) = (byte)((sbyte*)_First)[44];
                 *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_First + 48);
                 *(int*)((byte*)_Dest + 52) = *(int*)((byte*)_First + 52);
@@ -2773,7 +2773,7 @@ internal partial class Module1
                 *((byte*)_Dest + 12) = (byte)((sbyte*)_Last)[12];
                 *((byte*)_Dest + 13) = (byte)((sbyte*)_Last)[13];
                 *(int*)((byte*)_Dest + 16) = *(int*)((byte*)_Last + 16);
-                AssignString((std.ValueWrapper*)((byte*)_Dest + 20), (std.ValueWrapper*)((byte*)_Last + 20));
+                AssignString((std.basic_string*)((byte*)_Dest + 20), (std.basic_string*)((byte*)_Last + 20));
             }
             while ((IntPtr)_Last != (IntPtr)_First);
         }
@@ -2789,8 +2789,8 @@ internal partial class Module1
             {
                 _Last = (Animation*)((byte*)_Last - 60);
                 _Dest = (Animation*)((byte*)_Dest - 60);
-                AssignAnimFrameList((std.ae*)_Dest, (std.ae*)_Last);
-                AssignString((std.ValueWrapper*)((byte*)_Dest + 16), (std.ValueWrapper*)((byte*)_Last + 16));
+                AssignAnimFrameList((std.AnimFrameList*)_Dest, (std.AnimFrameList*)_Last);
+                AssignString((std.basic_string*)((byte*)_Dest + 16), (std.basic_string*)((byte*)_Last + 16));
                 *((byte*)_Dest + 44) = (byte)((sbyte*)_Last)[44];
                 *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_Last + 48);
                 *(int*)((byte*)_Dest + 52) = *(int*)((byte*)_Last + 52);

@@ -1,15 +1,15 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-// Native C++ types the decompiled code works on through pointers, declared the way the decompiler
-// declares them: opaque blocks of the size the code's offsets imply. The fields are reached by raw
-// offsets in Module1; what each offset holds is noted beside the type.
+// Native C++ types Module1 works on through pointers: opaque blocks of the size the code's offsets
+// imply. The fields are reached by raw offsets in Module1; what each offset holds is noted beside
+// the type.
 
 namespace std
 {
     [StructLayout(LayoutKind.Sequential, Size = 28)]
     [NativeCppClass]
-    internal struct ValueWrapper { } // string; the stand-in library lays out its 28 bytes
+    internal struct basic_string { } // string; the stand-in library lays out its 28 bytes
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
     [NativeCppClass]
@@ -20,50 +20,50 @@ namespace std
     internal struct logic_error { } // exception, then its message string at 12
 
     [NativeCppClass] internal struct ios_base { }
-    [NativeCppClass] internal struct w { }
-    [NativeCppClass] internal struct z { }
-    [NativeCppClass] internal struct aa { }
-    [NativeCppClass] internal struct ab { }
-    [NativeCppClass] internal struct ac { }
-    [NativeCppClass] internal struct ad { }
+    [NativeCppClass] internal struct istream { }
+    [NativeCppClass] internal struct streambuf { }
+    [NativeCppClass] internal struct ios { }
+    [NativeCppClass] internal struct locale { }
+    [NativeCppClass] internal struct ifstream { }
+    [NativeCppClass] internal struct ofstream { }
     [NativeCppClass] internal struct forward_iterator_tag { }
     [NativeCppClass] internal struct _Nonscalar_ptr_iterator_tag { }
     [NativeCppClass] internal struct _Range_checked_iterator_tag { }
 
     // Allocators: nothing but the type.
-    [NativeCppClass] internal struct AssignmentSlot { }
-    [NativeCppClass] internal struct BranchMarker { }
-    [NativeCppClass] internal struct ByteBlock { }
-    [NativeCppClass] internal struct CellHandle { }
-    [NativeCppClass] internal struct CursorHandle { }
-    [NativeCppClass] internal struct DataMarker { }
-    [NativeCppClass] internal struct DataNode { }
-    [NativeCppClass] internal struct MemoryBlock { }
-    [NativeCppClass] internal struct NodeRef { }
-    [NativeCppClass] internal struct WideCell { }
+    [NativeCppClass] internal struct AnimFrameAllocator { }
+    [NativeCppClass] internal struct EntityAllocator { }
+    [NativeCppClass] internal struct TouchEntryAllocator { }
+    [NativeCppClass] internal struct StringAllocator { }
+    [NativeCppClass] internal struct SubMapAllocator { }
+    [NativeCppClass] internal struct AnimationAllocator { }
+    [NativeCppClass] internal struct BitmapAllocator { }
+    [NativeCppClass] internal struct EnemyCreationAllocator { }
+    [NativeCppClass] internal struct SpriteAllocator { }
+    [NativeCppClass] internal struct SpeedChangeAllocator { }
 
     // Lists: begin at 4, end at 8, end of capacity at 12.
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct ae { } // AnimFrame, 48 bytes each
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct bb { } // TouchEntry, 12
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct bc { } // Entity*
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct bk { } // EnemyCreationEntry, 32
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct bl { } // Sprite*
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct ci { } // string, 28
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct cu { } // 8-byte entries
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct cv { } // SubMap*
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct dj { } // BITMAP*
-    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct dk { } // Animation, 60
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct AnimFrameList { } // AnimFrame, 48 bytes each
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct TouchEntryList { } // TouchEntry, 12
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct EntityList { } // Entity*
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct EnemyCreationList { } // EnemyCreationEntry, 32
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct SpriteList { } // Sprite*
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct StringList { } // string, 28
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct StreamList { } // 8-byte entries
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct SubMapList { } // SubMap*
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct BitmapList { } // BITMAP*
+    [StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct AnimationList { } // Animation, 60
 
     // Iterator: the owning list at 0, the position at 4.
-    [StructLayout(LayoutKind.Sequential, Size = 8)] [NativeCppClass] internal struct dh { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] [NativeCppClass] internal struct AnimFrameIterator { }
 
     // Queue of AnimQueueEntry: block map at 4, map size at 8, offset of the first entry at 12,
     // count at 16; one entry a block.
-    [StructLayout(LayoutKind.Sequential, Size = 20)] [NativeCppClass] internal struct dl { }
-    [StructLayout(LayoutKind.Sequential, Size = 20)] [NativeCppClass] internal struct di { }
+    [StructLayout(LayoutKind.Sequential, Size = 20)] [NativeCppClass] internal struct AnimDeque { }
+    [StructLayout(LayoutKind.Sequential, Size = 20)] [NativeCppClass] internal struct AnimQueue { }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     [StructLayout(LayoutKind.Sequential, Size = 4)]
     [NativeCppClass]
@@ -71,7 +71,7 @@ namespace b
 
     [StructLayout(LayoutKind.Sequential, Size = 4)]
     [NativeCppClass]
-    internal struct j { } // a GC handle at 0
+    internal struct HandleSlot { } // a GC handle at 0
 
     internal class Progress
     {
@@ -122,9 +122,9 @@ internal struct AnimationInstructionSet
 
 [StructLayout(LayoutKind.Sequential, Size = 12)] [NativeCppClass] internal struct TouchEntry { }
 [StructLayout(LayoutKind.Sequential, Size = 28)] [NativeCppClass] internal struct AnimQueueEntry { } // a string
-[StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct CreationTable { } // a std.bk
+[StructLayout(LayoutKind.Sequential, Size = 16)] [NativeCppClass] internal struct CreationTable { } // a std.EnemyCreationList
 
-// Sprite: bitmap list (std.dj*) at 36, Animation* at 60, queue (std.dl) at 64, its count at 80.
+// Sprite: bitmap list (std.BitmapList*) at 36, Animation* at 60, queue (std.AnimDeque) at 64, its count at 80.
 [StructLayout(LayoutKind.Sequential, Size = 84)] [NativeCppClass] internal struct Sprite { }
 
 // Scroll 20, upper bound 24, lower bound 28, min 32, max 36, stream 104, stream owned 108.

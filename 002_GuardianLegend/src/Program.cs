@@ -11,7 +11,7 @@ namespace GuardianLegend
         [STAThread]
         static unsafe int Main(string[] args)
         {
-            b.LanguageSupport languageSupport;
+            CrtImplementationDetails.LanguageSupport languageSupport;
             Module1.AllocHandleStorage(&languageSupport);
             Module1.RegisterCppModule(&languageSupport);
             AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
