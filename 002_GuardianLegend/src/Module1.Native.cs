@@ -881,8 +881,7 @@ internal partial class Module1
         }
         catch (Exception ex)
         {
-            Exception t = ex;
-            ThrowNestedModuleLoadException(innerException, t);
+            ThrowNestedModuleLoadException(innerException, ex);
         }
         catch
         {
@@ -914,9 +913,8 @@ internal partial class Module1
 
             InitializeModule(this_);
         }
-        catch (Exception ex)
+        catch (Exception innerException)
         {
-            Exception innerException = ex;
             if (flag)
             {
                 // Undoes the registration before reporting the error so the module counter stays
@@ -954,8 +952,7 @@ internal partial class Module1
     {
         // The GC handle is stored in a 32-bit slot, which assumes a 32-bit process. A target of
         // null leaves the handle empty until a message is set.
-        IntPtr value = (IntPtr)GCHandle.Alloc(null);
-        *(int*)this_ = (int)value.ToPointer();
+        *(int*)this_ = (int)(IntPtr)GCHandle.Alloc(null);
         return this_;
     }
 
@@ -964,26 +961,21 @@ internal partial class Module1
     {
         // Frees the handle and zeroes the slot. Any later use of the slot before a new
         // AllocGcHandle fails.
-        IntPtr intPtr = new IntPtr(*(int*)this_);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        gCHandle.Free();
+        ((GCHandle)new IntPtr(*(int*)this_)).Free();
         *(int*)this_ = 0;
     }
 
     [DebuggerStepThrough]
     internal unsafe static NativeCookie* SetGcHandleTarget(NativeCookie* this_, String newValue)
     {
-        IntPtr intPtr = new IntPtr(*(int*)this_);
-        GCHandle gCHandle = (GCHandle)intPtr;
+        GCHandle gCHandle = (GCHandle)new IntPtr(*(int*)this_);
         gCHandle.Target = newValue;
         return this_;
     }
 
     internal unsafe static String GetGcHandleTarget(NativeCookie* this_)
     {
-        IntPtr intPtr = new IntPtr(*(int*)this_);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        return (String)gCHandle.Target;
+        return (String)((GCHandle)new IntPtr(*(int*)this_)).Target;
     }
 
     internal unsafe static void RegisterAtexitCallback()
@@ -1006,14 +998,12 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_m()
     {
-        bool flag = true;
         int result = 0;
-        if (EnsureAtexitInitialized() == flag)
+        if (EnsureAtexitInitialized())
         {
             // The block holds 32 function pointers, which matches the stored size of 32. Begin and
             // end start equal, so the list is empty.
-            IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(void*));
-            __onexitbegin_m = (void**)intPtr.ToPointer();
+            __onexitbegin_m = (void**)Marshal.AllocHGlobal(32 * sizeof(void*));
             __onexitend_m = __onexitbegin_m;
             __exit_list_size = 32u;
             result = 1;
@@ -1025,19 +1015,16 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_app_domain()
     {
-        bool flag = true;
-        int result = 1;
-        if (EnsureAtexitInitialized() == flag)
+        if (EnsureAtexitInitialized())
         {
             // This sets up a separate 32-entry exit list for the application domain. It reports 1
             // even when initialisation does not take place.
-            IntPtr intPtr = Marshal.AllocHGlobal(32 * sizeof(void*));
-            __onexitbegin_app_domain = (void**)intPtr.ToPointer();
+            __onexitbegin_app_domain = (void**)Marshal.AllocHGlobal(32 * sizeof(void*));
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32u;
         }
 
-        return result;
+        return 1;
     }
 
     [DebuggerStepThrough]
@@ -1047,8 +1034,7 @@ internal partial class Module1
         uint num = (uint)(*(int*)this_);
         if (num != 0)
         {
-            IntPtr value = new IntPtr(num);
-            return (ValueType)GCHandle.FromIntPtr(value);
+            return GCHandle.FromIntPtr(new IntPtr(num));
         }
 
         return null;
@@ -1065,8 +1051,7 @@ internal partial class Module1
     {
         // The function pointer value is treated as a metadata token and resolved against this
         // module to an entry address.
-        IntPtr functionPointer = GetThisModuleHandle().ResolveMethodHandle((int)(void*)methodToken).GetFunctionPointer();
-        return (delegate*<void*>)functionPointer.ToPointer();
+        return (delegate*<void*>)GetThisModuleHandle().ResolveMethodHandle((int)methodToken).GetFunctionPointer();
     }
 
     internal unsafe static sbyte* GetLogicErrorMessage(std.logic_error* this_)
@@ -1367,7 +1352,7 @@ internal partial class Module1
         if (num != 0)
         {
             EnemyCreationEntry* ptr = (EnemyCreationEntry*)*(int*)((byte*)this_ + 8);
-            for (EnemyCreationEntry* ptr2 = (EnemyCreationEntry*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
+            for (EnemyCreationEntry* ptr2 = (EnemyCreationEntry*)num; ptr2 != ptr; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
             {
                 DestroyString((std.basic_string*)ptr2);
             }
@@ -1410,7 +1395,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyEnemyCreationRange(std.EnemyCreationList* this_, EnemyCreationEntry* _First, EnemyCreationEntry* _Last)
     {
-        for (EnemyCreationEntry* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (EnemyCreationEntry*)((byte*)ptr + 32))
+        for (EnemyCreationEntry* ptr = _First; ptr != _Last; ptr = (EnemyCreationEntry*)((byte*)ptr + 32))
         {
             DestroyString((std.basic_string*)ptr);
         }
@@ -1437,7 +1422,7 @@ internal partial class Module1
         // is _Dest + 128.
         EnemyCreationEntry* ptr = (EnemyCreationEntry*)(((byte*)_Last - (byte*)_First >> 5) * 32 + (byte*)_Dest);
         int offset = (int)((byte*)_Dest - (byte*)_First);
-        for (EnemyCreationEntry* ptr2 = _First; (IntPtr)ptr2 != (IntPtr)_Last; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
+        for (EnemyCreationEntry* ptr2 = _First; ptr2 != _Last; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
         {
             AssignString((std.basic_string*)((byte*)ptr2 + offset), (std.basic_string*)ptr2);
             *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
@@ -1455,7 +1440,7 @@ internal partial class Module1
         EnemyCreationEntry* ptr = (EnemyCreationEntry*)((byte*)_Dest - ((byte*)_Last - (byte*)_First >> 5) * 32);
         int offset = (int)((byte*)_Dest - (byte*)_Last);
         EnemyCreationEntry* ptr2 = _Last;
-        while ((IntPtr)ptr2 != (IntPtr)_First)
+        while (ptr2 != _First)
         {
             ptr2 = (EnemyCreationEntry*)((byte*)ptr2 - 32);
             AssignString((std.basic_string*)((byte*)ptr2 + offset), (std.basic_string*)ptr2);
@@ -1469,7 +1454,7 @@ internal partial class Module1
     {
         // Pointer ranges are moved with memmove_s, which keeps overlapping ranges correct. The
         // returned pointer is _Ptr plus the byte count, the first slot after the moved block.
-        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
         Sprite** result = (Sprite**)(num2 + (byte*)_Ptr);
         if (num > 0)
@@ -1528,7 +1513,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ReduceEntityHealth(Entity* this_, float amount)
     {
-        *(float*)((byte*)this_ + 68) = (float)((double)(*(float*)((byte*)this_ + 68)) - (double)amount);
+        *(float*)((byte*)this_ + 68) = *(float*)((byte*)this_ + 68) - amount;
     }
 
     internal unsafe static void PlayEntitySound(Entity* this_)
@@ -1571,7 +1556,7 @@ internal partial class Module1
 
     internal unsafe static Entity** MoveEntityRangeLeft(std.EntityList* this_, Entity** _First, Entity** _Last, Entity** _Ptr)
     {
-        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
         Entity** result = (Entity**)(num2 + (byte*)_Ptr);
         if (num > 0)
@@ -1651,16 +1636,16 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void AddEngineScroll(GameEngine* this_, float amount)
     {
-        float num = (float)((double)amount + (double)(*(float*)((byte*)this_ + 20)));
+        float num = amount + *(float*)((byte*)this_ + 20);
         *(float*)((byte*)this_ + 20) = num;
         // The upper clamp runs before the lower one. If the lower bound is ever above the upper
         // bound, the lower bound wins.
-        if (num > (double)(*(float*)((byte*)this_ + 24)))
+        if (num > *(float*)((byte*)this_ + 24))
         {
             *(float*)((byte*)this_ + 20) = *(float*)((byte*)this_ + 24);
         }
 
-        if ((double)(*(float*)((byte*)this_ + 20)) < (double)(*(float*)((byte*)this_ + 28)))
+        if (*(float*)((byte*)this_ + 20) < *(float*)((byte*)this_ + 28))
         {
             *(float*)((byte*)this_ + 20) = *(float*)((byte*)this_ + 28);
         }
@@ -1760,13 +1745,13 @@ internal partial class Module1
         {
             if (*(byte*)ptr != 0)
             {
-                draw_sprite(dst, (BITMAP*)*(int*)((byte*)this_ + 808), (int)(double)(*(float*)ptr2), (int)(double)(*(float*)((byte*)ptr2 + 4)));
+                draw_sprite(dst, (BITMAP*)*(int*)((byte*)this_ + 808), (int)*(float*)ptr2, (int)*(float*)((byte*)ptr2 + 4));
             }
             else
             {
                 // Without the sprite, a star is a filled rectangle from (x,y) to (x+1,y+1), which
                 // is 2×2 pixels in Allegro's inclusive rectfill.
-                rectfill(dst, (int)(double)(*(float*)ptr2), (int)(double)(*(float*)((byte*)ptr2 + 4)), (int)(*(float*)ptr2 + 1.0), (int)(*(float*)((byte*)ptr2 + 4) + 1.0), makecol(35, 0, 133));
+                rectfill(dst, (int)*(float*)ptr2, (int)*(float*)((byte*)ptr2 + 4), (int)(*(float*)ptr2 + 1.0), (int)(*(float*)((byte*)ptr2 + 4) + 1.0), makecol(35, 0, 133));
             }
 
             ptr2 = (StarField*)((byte*)ptr2 + 8);
@@ -1805,7 +1790,7 @@ internal partial class Module1
         if (num != 0)
         {
             std.basic_string* ptr = (std.basic_string*)*(int*)((byte*)this_ + 8);
-            for (std.basic_string* ptr2 = (std.basic_string*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (std.basic_string*)((byte*)ptr2 + 28))
+            for (std.basic_string* ptr2 = (std.basic_string*)num; ptr2 != ptr; ptr2 = (std.basic_string*)((byte*)ptr2 + 28))
             {
                 DestroyString(ptr2);
             }
@@ -1820,7 +1805,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyStringRange(std.StringList* this_, std.basic_string* _First, std.basic_string* _Last)
     {
-        for (std.basic_string* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (std.basic_string*)((byte*)ptr + 28))
+        for (std.basic_string* ptr = _First; ptr != _Last; ptr = (std.basic_string*)((byte*)ptr + 28))
         {
             DestroyString(ptr);
         }
@@ -1840,7 +1825,7 @@ internal partial class Module1
         std.basic_string* ptr = (std.basic_string*)((byte*)_Dest - ((byte*)_Last - (byte*)_First) / 28 * 28);
         int offset = (int)((byte*)_Dest - (byte*)_Last);
         std.basic_string* ptr2 = _Last;
-        while ((IntPtr)ptr2 != (IntPtr)_First)
+        while (ptr2 != _First)
         {
             ptr2 = (std.basic_string*)((byte*)ptr2 - 28);
             SwapStrings((std.basic_string*)((byte*)ptr2 + offset), ptr2);
@@ -1855,8 +1840,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ConstructStringAt(std.StringAllocator* this_, std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        std.basic_string* ptr = _Ptr;
-        void* ptr2 = _Ptr;
         bool flag = false;
         try
         {
@@ -1871,7 +1854,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete(ptr, ptr2);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -1884,13 +1867,13 @@ internal partial class Module1
     {
         // When the display is above the real value it falls. At deltaTime 0.5 the step is 24, so a
         // display of 80 over a real 70 lands on 56 and is clamped back to 70.
-        if ((double)(*(float*)((byte*)this_ + 68)) < (double)(*(float*)((byte*)this_ + 120)))
+        if (*(float*)((byte*)this_ + 68) < *(float*)((byte*)this_ + 120))
         {
             float num = (float)(*(float*)((byte*)this_ + 120) - deltaTime * 48.0);
             *(float*)((byte*)this_ + 120) = num;
             // Clamping to the real value stops the display from overshooting and bouncing back on
             // the next frame.
-            if ((double)num < (double)(*(float*)((byte*)this_ + 68)))
+            if (num < *(float*)((byte*)this_ + 68))
             {
                 *(float*)((byte*)this_ + 120) = *(float*)((byte*)this_ + 68);
             }
@@ -1898,11 +1881,11 @@ internal partial class Module1
 
         // The rising case mirrors the falling one. Only one of the two branches can change the
         // value in a frame, because after the first clamp the values are equal.
-        if ((double)(*(float*)((byte*)this_ + 68)) > (double)(*(float*)((byte*)this_ + 120)))
+        if (*(float*)((byte*)this_ + 68) > *(float*)((byte*)this_ + 120))
         {
             float num2 = (float)(deltaTime * 48.0 + *(float*)((byte*)this_ + 120));
             *(float*)((byte*)this_ + 120) = num2;
-            if ((double)num2 > (double)(*(float*)((byte*)this_ + 68)))
+            if (num2 > *(float*)((byte*)this_ + 68))
             {
                 *(float*)((byte*)this_ + 120) = *(float*)((byte*)this_ + 68);
             }
@@ -1998,7 +1981,7 @@ internal partial class Module1
 
     internal unsafe static SubMap** MoveSubMapRangeLeft(std.SubMapList* this_, SubMap** _First, SubMap** _Last, SubMap** _Ptr)
     {
-        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
         SubMap** result = (SubMap**)(num2 + (byte*)_Ptr);
         if (num > 0)
@@ -2209,8 +2192,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ClearSpriteQueue(Sprite* this_)
     {
-        Sprite* ptr = (Sprite*)((byte*)this_ + 80);
-        while (*(int*)ptr != 0)
+        while (*(int*)((byte*)this_ + 80) != 0)
         {
             PopAnimDeque((std.AnimDeque*)((byte*)this_ + 64));
         }
@@ -2252,7 +2234,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static std.AnimFrameList* AssignAnimFrameList(std.AnimFrameList* this_, std.AnimFrameList* _Right)
     {
-        if ((IntPtr)this_ != (IntPtr)_Right)
+        if (this_ != _Right)
         {
             uint num = (uint)(*(int*)((byte*)_Right + 4));
             int num2 = 0;
@@ -2444,7 +2426,7 @@ internal partial class Module1
 
     internal unsafe static void ReleaseAnimFrameRange(std.AnimFrameList* this_, AnimFrame* _First, AnimFrame* _Last)
     {
-        for (AnimFrame* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (AnimFrame*)((byte*)ptr + 48))
+        for (AnimFrame* ptr = _First; ptr != _Last; ptr = (AnimFrame*)((byte*)ptr + 48))
         {
             DestroyString((std.basic_string*)((byte*)ptr + 20));
         }
@@ -2456,7 +2438,7 @@ internal partial class Module1
         if (num != 0)
         {
             AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
-            for (AnimFrame* ptr2 = (AnimFrame*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (AnimFrame*)((byte*)ptr2 + 48))
+            for (AnimFrame* ptr2 = (AnimFrame*)num; ptr2 != ptr; ptr2 = (AnimFrame*)((byte*)ptr2 + 48))
             {
                 DestroyString((std.basic_string*)((byte*)ptr2 + 20));
             }
@@ -2484,7 +2466,7 @@ internal partial class Module1
         if (num != 0)
         {
             Animation* ptr = (Animation*)*(int*)((byte*)this_ + 8);
-            for (Animation* ptr2 = (Animation*)num; (IntPtr)ptr2 != (IntPtr)ptr; ptr2 = (Animation*)((byte*)ptr2 + 60))
+            for (Animation* ptr2 = (Animation*)num; ptr2 != ptr; ptr2 = (Animation*)((byte*)ptr2 + 60))
             {
                 DestroyAnimationAt((std.AnimationAllocator*)this_, ptr2);
             }
@@ -2543,7 +2525,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyAnimationRange(std.AnimationList* this_, Animation* _First, Animation* _Last)
     {
-        for (Animation* ptr = _First; (IntPtr)ptr != (IntPtr)_Last; ptr = (Animation*)((byte*)ptr + 60))
+        for (Animation* ptr = _First; ptr != _Last; ptr = (Animation*)((byte*)ptr + 60))
         {
             DestroyAnimationAt((std.AnimationAllocator*)this_, ptr);
         }
@@ -2569,8 +2551,8 @@ internal partial class Module1
         *(float*)this_ = *(float*)_Right;
         *(int*)((byte*)this_ + 4) = *(int*)((byte*)_Right + 4);
         *(int*)((byte*)this_ + 8) = *(int*)((byte*)_Right + 8);
-        *((byte*)this_ + 12) = (byte)((sbyte*)_Right)[12];
-        *((byte*)this_ + 13) = (byte)((sbyte*)_Right)[13];
+        *((byte*)this_ + 12) = ((byte*)_Right)[12];
+        *((byte*)this_ + 13) = ((byte*)_Right)[13];
         *(int*)((byte*)this_ + 16) = *(int*)((byte*)_Right + 16);
         ConstructString((std.basic_string*)((byte*)this_ + 20), (std.basic_string*)((byte*)_Right + 20));
         return this_;
@@ -2578,7 +2560,7 @@ internal partial class Module1
 
     internal unsafe static BITMAP** MoveBitmapRangeLeft(std.BitmapList* this_, BITMAP** _First, BITMAP** _Last, BITMAP** _Ptr)
     {
-        uint num = (uint)(int)((byte*)_Last - (byte*)_First >> 2);
+        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
         int num2 = (int)num * 4;
         BITMAP** result = (BITMAP**)(num2 + (byte*)_Ptr);
         if (num > 0)
@@ -2608,26 +2590,20 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void FillAnimFrameRange(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Val)
     {
-        if ((IntPtr)_First != (IntPtr)_Last)
+        if (_First != _Last)
         {
-            AnimFrame* ptr = (AnimFrame*)((byte*)_Val + 4);
-            AnimFrame* ptr2 = (AnimFrame*)((byte*)_Val + 8);
-            AnimFrame* ptr3 = (AnimFrame*)((byte*)_Val + 12);
-            AnimFrame* ptr4 = (AnimFrame*)((byte*)_Val + 13);
-            AnimFrame* ptr5 = (AnimFrame*)((byte*)_Val + 16);
-            AnimFrame* ptr6 = (AnimFrame*)((byte*)_Val + 20);
             do
             {
                 *(float*)_First = *(float*)_Val;
-                *(int*)((byte*)_First + 4) = *(int*)ptr;
-                *(int*)((byte*)_First + 8) = *(int*)ptr2;
-                *((byte*)_First + 12) = (byte)((sbyte*)ptr3)[0];
-                *((byte*)_First + 13) = (byte)((sbyte*)ptr4)[0];
-                *(int*)((byte*)_First + 16) = *(int*)ptr5;
-                AssignString((std.basic_string*)((byte*)_First + 20), (std.basic_string*)ptr6);
+                *(int*)((byte*)_First + 4) = *(int*)((byte*)_Val + 4);
+                *(int*)((byte*)_First + 8) = *(int*)((byte*)_Val + 8);
+                *((byte*)_First + 12) = ((byte*)_Val)[12];
+                *((byte*)_First + 13) = ((byte*)_Val)[13];
+                *(int*)((byte*)_First + 16) = *(int*)((byte*)_Val + 16);
+                AssignString((std.basic_string*)((byte*)_First + 20), (std.basic_string*)((byte*)_Val + 20));
                 _First = (AnimFrame*)((byte*)_First + 48);
             }
-            while ((IntPtr)_First != (IntPtr)_Last);
+            while (_First != _Last);
         }
     }
 
@@ -2637,33 +2613,25 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void FillAnimationRange(Animation* _First, Animation* _Last, Animation* _Val)
     {
-        if ((IntPtr)_First != (IntPtr)_Last)
+        if (_First != _Last)
         {
-            Animation* ptr = (Animation*)((byte*)_Val + 16);
-            Animation* ptr2 = (Animation*)((byte*)_Val + 44);
-            Animation* ptr3 = (Animation*)((byte*)_Val + 48);
-            Animation* ptr4 = (Animation*)((byte*)_Val + 52);
-            Animation* ptr5 = (Animation*)((byte*)_Val + 56);
-            Animation* ptr6 = (Animation*)((byte*)_Val + 57);
             do
             {
                 AssignAnimFrameList((std.AnimFrameList*)_First, (std.AnimFrameList*)_Val);
-                AssignString((std.basic_string*)((byte*)_First + 16), (std.basic_string*)ptr);
-                *((byte*)_First + 44) = (byte)((sbyte*)ptr2)[0];
-                *(float*)((byte*)_First + 48) = *(float*)ptr3;
-                *(int*)((byte*)_First + 52) = *(int*)ptr4;
-                *((byte*)_First + 56) = (byte)((sbyte*)ptr5)[0];
-                *((byte*)_First + 57) = (byte)((sbyte*)ptr6)[0];
+                AssignString((std.basic_string*)((byte*)_First + 16), (std.basic_string*)((byte*)_Val + 16));
+                *((byte*)_First + 44) = ((byte*)_Val)[44];
+                *(float*)((byte*)_First + 48) = *(float*)((byte*)_Val + 48);
+                *(int*)((byte*)_First + 52) = *(int*)((byte*)_Val + 52);
+                *((byte*)_First + 56) = ((byte*)_Val)[56];
+                *((byte*)_First + 57) = ((byte*)_Val)[57];
                 _First = (Animation*)((byte*)_First + 60);
             }
-            while ((IntPtr)_First != (IntPtr)_Last);
+            while (_First != _Last);
         }
     }
 
     internal unsafe static void ConstructAnimFrameAt(std.AnimFrameAllocator* this_, AnimFrame* _Ptr, AnimFrame* _Val)
     {
-        AnimFrame* ptr = _Ptr;
-        void* ptr2 = _Ptr;
         bool flag = false;
         try
         {
@@ -2678,7 +2646,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete(ptr, ptr2);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -2690,8 +2658,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructAnimationAt(std.AnimationAllocator* this_, Animation* _Ptr, Animation* _Val)
     {
-        Animation* ptr = _Ptr;
-        void* ptr2 = _Ptr;
         bool flag = false;
         try
         {
@@ -2706,28 +2672,28 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete(ptr, ptr2);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static AnimFrame* CopyAnimFrameRange(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
     {
-        if ((IntPtr)_First != (IntPtr)_Last)
+        if (_First != _Last)
         {
             do
             {
                 *(float*)_Dest = *(float*)_First;
                 *(int*)((byte*)_Dest + 4) = *(int*)((byte*)_First + 4);
                 *(int*)((byte*)_Dest + 8) = *(int*)((byte*)_First + 8);
-                *((byte*)_Dest + 12) = (byte)((sbyte*)_First)[12];
-                *((byte*)_Dest + 13) = (byte)((sbyte*)_First)[13];
+                *((byte*)_Dest + 12) = ((byte*)_First)[12];
+                *((byte*)_Dest + 13) = ((byte*)_First)[13];
                 *(int*)((byte*)_Dest + 16) = *(int*)((byte*)_First + 16);
                 AssignString((std.basic_string*)((byte*)_Dest + 20), (std.basic_string*)((byte*)_First + 20));
                 _Dest = (AnimFrame*)((byte*)_Dest + 48);
                 _First = (AnimFrame*)((byte*)_First + 48);
             }
-            while ((IntPtr)_First != (IntPtr)_Last);
+            while (_First != _Last);
         }
 
         return _Dest;
@@ -2735,21 +2701,21 @@ internal partial class Module1
 
     internal unsafe static Animation* CopyAnimationRange(Animation* _First, Animation* _Last, Animation* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
     {
-        if ((IntPtr)_First != (IntPtr)_Last)
+        if (_First != _Last)
         {
             do
             {
                 AssignAnimFrameList((std.AnimFrameList*)_Dest, (std.AnimFrameList*)_First);
                 AssignString((std.basic_string*)((byte*)_Dest + 16), (std.basic_string*)((byte*)_First + 16));
-                *((byte*)_Dest + 44) = (byte)((sbyte*)_First)[44];
+                *((byte*)_Dest + 44) = ((byte*)_First)[44];
                 *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_First + 48);
                 *(int*)((byte*)_Dest + 52) = *(int*)((byte*)_First + 52);
-                *((byte*)_Dest + 56) = (byte)((sbyte*)_First)[56];
-                *((byte*)_Dest + 57) = (byte)((sbyte*)_First)[57];
+                *((byte*)_Dest + 56) = ((byte*)_First)[56];
+                *((byte*)_Dest + 57) = ((byte*)_First)[57];
                 _Dest = (Animation*)((byte*)_Dest + 60);
                 _First = (Animation*)((byte*)_First + 60);
             }
-            while ((IntPtr)_First != (IntPtr)_Last);
+            while (_First != _Last);
         }
 
         return _Dest;
@@ -2761,7 +2727,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static AnimFrame* MoveAnimFrameRangeBack(AnimFrame* _First, AnimFrame* _Last, AnimFrame* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
     {
-        if ((IntPtr)_First != (IntPtr)_Last)
+        if (_First != _Last)
         {
             do
             {
@@ -2770,12 +2736,12 @@ internal partial class Module1
                 *(float*)_Dest = *(float*)_Last;
                 *(int*)((byte*)_Dest + 4) = *(int*)((byte*)_Last + 4);
                 *(int*)((byte*)_Dest + 8) = *(int*)((byte*)_Last + 8);
-                *((byte*)_Dest + 12) = (byte)((sbyte*)_Last)[12];
-                *((byte*)_Dest + 13) = (byte)((sbyte*)_Last)[13];
+                *((byte*)_Dest + 12) = ((byte*)_Last)[12];
+                *((byte*)_Dest + 13) = ((byte*)_Last)[13];
                 *(int*)((byte*)_Dest + 16) = *(int*)((byte*)_Last + 16);
                 AssignString((std.basic_string*)((byte*)_Dest + 20), (std.basic_string*)((byte*)_Last + 20));
             }
-            while ((IntPtr)_Last != (IntPtr)_First);
+            while (_Last != _First);
         }
 
         return _Dest;
@@ -2783,7 +2749,7 @@ internal partial class Module1
 
     internal unsafe static Animation* MoveAnimationRangeBack(Animation* _First, Animation* _Last, Animation* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
     {
-        if ((IntPtr)_First != (IntPtr)_Last)
+        if (_First != _Last)
         {
             do
             {
@@ -2791,13 +2757,13 @@ internal partial class Module1
                 _Dest = (Animation*)((byte*)_Dest - 60);
                 AssignAnimFrameList((std.AnimFrameList*)_Dest, (std.AnimFrameList*)_Last);
                 AssignString((std.basic_string*)((byte*)_Dest + 16), (std.basic_string*)((byte*)_Last + 16));
-                *((byte*)_Dest + 44) = (byte)((sbyte*)_Last)[44];
+                *((byte*)_Dest + 44) = ((byte*)_Last)[44];
                 *(float*)((byte*)_Dest + 48) = *(float*)((byte*)_Last + 48);
                 *(int*)((byte*)_Dest + 52) = *(int*)((byte*)_Last + 52);
-                *((byte*)_Dest + 56) = (byte)((sbyte*)_Last)[56];
-                *((byte*)_Dest + 57) = (byte)((sbyte*)_Last)[57];
+                *((byte*)_Dest + 56) = ((byte*)_Last)[56];
+                *((byte*)_Dest + 57) = ((byte*)_Last)[57];
             }
-            while ((IntPtr)_Last != (IntPtr)_First);
+            while (_Last != _First);
         }
 
         return _Dest;
