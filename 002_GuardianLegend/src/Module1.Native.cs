@@ -857,9 +857,9 @@ internal partial class Module1
         {
             // The decrement counts down the modules that registered. Only the caller that brings
             // it to zero runs the final native teardown, after its own exit callbacks.
-            bool flag = Interlocked.Decrement(ref moduleCount) == 0;
+            bool lastModule = Interlocked.Decrement(ref moduleCount) == 0;
             _app_exit_callback();
-            if (flag)
+            if (lastModule)
             {
                 TeardownNative();
             }
@@ -872,9 +872,9 @@ internal partial class Module1
     {
         try
         {
-            bool flag = Interlocked.Decrement(ref moduleCount) == 0;
+            bool lastModule = Interlocked.Decrement(ref moduleCount) == 0;
             RunAppExitCallback();
-            if (flag)
+            if (lastModule)
             {
                 TeardownNative();
             }
@@ -896,7 +896,7 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal unsafe static void RegisterCppModule(CrtImplementationDetails.LanguageSupport* this_)
     {
-        bool flag = false;
+        bool registered = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
@@ -908,14 +908,14 @@ internal partial class Module1
             finally
             {
                 Interlocked.Increment(ref moduleCount);
-                flag = true;
+                registered = true;
             }
 
             InitializeModule(this_);
         }
         catch (Exception innerException)
         {
-            if (flag)
+            if (registered)
             {
                 // Undoes the registration before reporting the error so the module counter stays
                 // balanced. A failure inside cleanup is reported as a nested error with the
@@ -927,7 +927,7 @@ internal partial class Module1
         }
         catch
         {
-            if (flag)
+            if (registered)
             {
                 CleanupAfterFailure(this_, null);
             }
@@ -968,8 +968,8 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static NativeCookie* SetGcHandleTarget(NativeCookie* this_, String newValue)
     {
-        GCHandle gCHandle = (GCHandle)new IntPtr(*(int*)this_);
-        gCHandle.Target = newValue;
+        GCHandle handle = (GCHandle)new IntPtr(*(int*)this_);
+        handle.Target = newValue;
         return this_;
     }
 
@@ -1031,10 +1031,10 @@ internal partial class Module1
     internal unsafe static ValueType GetHandleValue(CrtImplementationDetails.HandleSlot* this_)
     {
         // A zero slot means no handle and returns null instead of a handle to nothing.
-        uint num = (uint)(*(int*)this_);
-        if (num != 0)
+        uint handle = (uint)(*(int*)this_);
+        if (handle != 0)
         {
-            return GCHandle.FromIntPtr(new IntPtr(num));
+            return GCHandle.FromIntPtr(new IntPtr(handle));
         }
 
         return null;
@@ -1087,23 +1087,23 @@ internal partial class Module1
     /// </summary>
     internal unsafe static uint GetTouchEntryCount(std.TouchEntryList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 12;
+            count = (*(int*)((byte*)this_ + 8) - (int)begin) / 12;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static TouchEntry* GetTouchEntryAt(std.TouchEntryList* this_, uint _Pos)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
         // An out-of-range index or an empty list reports through the CRT invalid-parameter
         // handler. If that handler returns, the computed pointer is still handed back, so callers
         // must keep _Pos below the count.
-        if (num == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)num) / 12))
+        if (begin == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)begin) / 12))
         {
             _invalid_parameter_noinfo();
         }
@@ -1113,14 +1113,14 @@ internal partial class Module1
 
     internal unsafe static uint GetLinkCount(std.EntityList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+            count = *(int*)((byte*)this_ + 8) - (int)begin >> 2;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static void DeallocateTouchEntries(std.TouchEntryAllocator* this_, TouchEntry* _Ptr, uint __unnamed001)
@@ -1155,14 +1155,14 @@ internal partial class Module1
     {
         // Each enemy type is allocated as 120 raw bytes and then built in place. A failed
         // allocation returns null instead of throwing.
-        ShipCurvePathEnemy* ptr = (ShipCurvePathEnemy*)@new(120u);
-        bool flag = false;
+        ShipCurvePathEnemy* block = (ShipCurvePathEnemy*)@new(120u);
+        bool constructed = false;
         ShipCurvePathEnemy* result;
         try
         {
-            if (ptr != null)
+            if (block != null)
             {
-                result = ConstructShipCurvePathEnemy(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructShipCurvePathEnemy(block, x, y, param1, param2, param3, param4);
             }
             else
             {
@@ -1172,13 +1172,13 @@ internal partial class Module1
             // The flag is set only after the constructor returns. If the constructor throws, the
             // finally block frees the raw block so it does not leak, and the exception keeps
             // going.
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
-                delete(ptr);
+                delete(block);
             }
         }
 
@@ -1197,27 +1197,27 @@ internal partial class Module1
 
     internal unsafe static Entity* CreateMeteorEnemy(float x, float y, int param1, int param2, int param3, int param4)
     {
-        MeteorEnemy* ptr = (MeteorEnemy*)@new(120u);
-        bool flag = false;
+        MeteorEnemy* block = (MeteorEnemy*)@new(120u);
+        bool constructed = false;
         MeteorEnemy* result;
         try
         {
-            if (ptr != null)
+            if (block != null)
             {
-                result = ConstructMeteorEnemy(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructMeteorEnemy(block, x, y, param1, param2, param3, param4);
             }
             else
             {
                 result = null;
             }
 
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
-                delete(ptr);
+                delete(block);
             }
         }
 
@@ -1236,27 +1236,27 @@ internal partial class Module1
 
     internal unsafe static Entity* CreateRedShipEnemy(float x, float y, int param1, int param2, int param3, int param4)
     {
-        RedShipEnemy* ptr = (RedShipEnemy*)@new(120u);
-        bool flag = false;
+        RedShipEnemy* block = (RedShipEnemy*)@new(120u);
+        bool constructed = false;
         RedShipEnemy* result;
         try
         {
-            if (ptr != null)
+            if (block != null)
             {
-                result = ConstructRedShipEnemy(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructRedShipEnemy(block, x, y, param1, param2, param3, param4);
             }
             else
             {
                 result = null;
             }
 
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
-                delete(ptr);
+                delete(block);
             }
         }
 
@@ -1275,27 +1275,27 @@ internal partial class Module1
 
     internal unsafe static Entity* CreateMetalRingEnemy(float x, float y, int param1, int param2, int param3, int param4)
     {
-        MetalRingEnemy* ptr = (MetalRingEnemy*)@new(120u);
-        bool flag = false;
+        MetalRingEnemy* block = (MetalRingEnemy*)@new(120u);
+        bool constructed = false;
         MetalRingEnemy* result;
         try
         {
-            if (ptr != null)
+            if (block != null)
             {
-                result = ConstructMetalRingEnemy(ptr, x, y, param1, param2, param3, param4);
+                result = ConstructMetalRingEnemy(block, x, y, param1, param2, param3, param4);
             }
             else
             {
                 result = null;
             }
 
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
-                delete(ptr);
+                delete(block);
             }
         }
 
@@ -1314,22 +1314,22 @@ internal partial class Module1
 
     internal unsafe static uint GetEnemyCreationCount(std.EnemyCreationList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
             // Enemy creation entries are 32 bytes, hence the shift by 5. A 96-byte span holds 3
             // entries.
-            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 5;
+            count = *(int*)((byte*)this_ + 8) - (int)begin >> 5;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static EnemyCreationEntry* GetEnemyCreationAt(std.EnemyCreationList* this_, uint _Pos)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)num >> 5))
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)begin >> 5))
         {
             _invalid_parameter_noinfo();
         }
@@ -1348,13 +1348,13 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ClearEnemyCreationList(std.EnemyCreationList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            EnemyCreationEntry* ptr = (EnemyCreationEntry*)*(int*)((byte*)this_ + 8);
-            for (EnemyCreationEntry* ptr2 = (EnemyCreationEntry*)num; ptr2 != ptr; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
+            EnemyCreationEntry* end = (EnemyCreationEntry*)*(int*)((byte*)this_ + 8);
+            for (EnemyCreationEntry* entry = (EnemyCreationEntry*)begin; entry != end; entry = (EnemyCreationEntry*)((byte*)entry + 32))
             {
-                DestroyString((std.basic_string*)ptr2);
+                DestroyString((std.basic_string*)entry);
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -1367,14 +1367,14 @@ internal partial class Module1
 
     internal unsafe static uint GetSpriteListCount(std.SpriteList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+            count = *(int*)((byte*)this_ + 8) - (int)begin >> 2;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     /// <summary>
@@ -1383,11 +1383,11 @@ internal partial class Module1
     /// </summary>
     internal unsafe static Sprite** FillSpritePointers(std.SpriteList* this_, Sprite** _Ptr, uint _Count, Sprite** _Val)
     {
-        Sprite** result = _Ptr;
-        for (uint num = _Count; num > 0; num--)
+        Sprite** slot = _Ptr;
+        for (uint remaining = _Count; remaining > 0; remaining--)
         {
-            *(int*)result = *(int*)_Val;
-            result = (Sprite**)((byte*)result + 4);
+            *(int*)slot = *(int*)_Val;
+            slot = (Sprite**)((byte*)slot + 4);
         }
 
         return (Sprite**)((int)(_Count * 4) + (byte*)_Ptr);
@@ -1395,9 +1395,9 @@ internal partial class Module1
 
     internal unsafe static void DestroyEnemyCreationRange(std.EnemyCreationList* this_, EnemyCreationEntry* _First, EnemyCreationEntry* _Last)
     {
-        for (EnemyCreationEntry* ptr = _First; ptr != _Last; ptr = (EnemyCreationEntry*)((byte*)ptr + 32))
+        for (EnemyCreationEntry* entry = _First; entry != _Last; entry = (EnemyCreationEntry*)((byte*)entry + 32))
         {
-            DestroyString((std.basic_string*)ptr);
+            DestroyString((std.basic_string*)entry);
         }
     }
 
@@ -1420,15 +1420,15 @@ internal partial class Module1
     {
         // The return value is the end of the written range: _Dest + count·32. For 4 entries that
         // is _Dest + 128.
-        EnemyCreationEntry* ptr = (EnemyCreationEntry*)(((byte*)_Last - (byte*)_First >> 5) * 32 + (byte*)_Dest);
+        EnemyCreationEntry* end = (EnemyCreationEntry*)(((byte*)_Last - (byte*)_First >> 5) * 32 + (byte*)_Dest);
         int offset = (int)((byte*)_Dest - (byte*)_First);
-        for (EnemyCreationEntry* ptr2 = _First; ptr2 != _Last; ptr2 = (EnemyCreationEntry*)((byte*)ptr2 + 32))
+        for (EnemyCreationEntry* entry = _First; entry != _Last; entry = (EnemyCreationEntry*)((byte*)entry + 32))
         {
-            AssignString((std.basic_string*)((byte*)ptr2 + offset), (std.basic_string*)ptr2);
-            *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
+            AssignString((std.basic_string*)((byte*)entry + offset), (std.basic_string*)entry);
+            *(int*)((byte*)entry + offset + 28) = *(int*)((byte*)entry + 28);
         }
 
-        return ptr;
+        return end;
     }
 
     /// <summary>
@@ -1437,32 +1437,32 @@ internal partial class Module1
     /// </summary>
     internal unsafe static EnemyCreationEntry* CopyEnemyCreationRangeBack(EnemyCreationEntry* _First, EnemyCreationEntry* _Last, EnemyCreationEntry* _Dest)
     {
-        EnemyCreationEntry* ptr = (EnemyCreationEntry*)((byte*)_Dest - ((byte*)_Last - (byte*)_First >> 5) * 32);
+        EnemyCreationEntry* start = (EnemyCreationEntry*)((byte*)_Dest - ((byte*)_Last - (byte*)_First >> 5) * 32);
         int offset = (int)((byte*)_Dest - (byte*)_Last);
-        EnemyCreationEntry* ptr2 = _Last;
-        while (ptr2 != _First)
+        EnemyCreationEntry* entry = _Last;
+        while (entry != _First)
         {
-            ptr2 = (EnemyCreationEntry*)((byte*)ptr2 - 32);
-            AssignString((std.basic_string*)((byte*)ptr2 + offset), (std.basic_string*)ptr2);
-            *(int*)((byte*)ptr2 + offset + 28) = *(int*)((byte*)ptr2 + 28);
+            entry = (EnemyCreationEntry*)((byte*)entry - 32);
+            AssignString((std.basic_string*)((byte*)entry + offset), (std.basic_string*)entry);
+            *(int*)((byte*)entry + offset + 28) = *(int*)((byte*)entry + 28);
         }
 
-        return ptr;
+        return start;
     }
 
     internal unsafe static Sprite** MoveSpriteRangeLeft(std.SpriteList* this_, Sprite** _First, Sprite** _Last, Sprite** _Ptr)
     {
         // Pointer ranges are moved with memmove_s, which keeps overlapping ranges correct. The
         // returned pointer is _Ptr plus the byte count, the first slot after the moved block.
-        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = (int)num * 4;
-        Sprite** result = (Sprite**)(num2 + (byte*)_Ptr);
-        if (num > 0)
+        uint count = (uint)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = (int)count * 4;
+        Sprite** end = (Sprite**)(byteCount + (byte*)_Ptr);
+        if (count > 0)
         {
-            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(_Ptr, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return result;
+        return end;
     }
 
     /// <summary>
@@ -1471,15 +1471,15 @@ internal partial class Module1
     /// </summary>
     internal unsafe static Sprite** MoveSpriteRangeRight(Sprite** _First, Sprite** _Last, Sprite** _Dest)
     {
-        int num = (int)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = num * 4;
-        Sprite** ptr = (Sprite**)((byte*)_Dest - num2);
-        if (num > 0)
+        int count = (int)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = count * 4;
+        Sprite** start = (Sprite**)((byte*)_Dest - byteCount);
+        if (count > 0)
         {
-            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(start, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return ptr;
+        return start;
     }
 
     internal unsafe static int SeekFileSafeAlt(_iobuf* f, long off, int whence)
@@ -1526,10 +1526,10 @@ internal partial class Module1
 
     internal unsafe static void ClearEntityList(std.EntityList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            delete((void*)num);
+            delete((void*)begin);
         }
 
         *(int*)((byte*)this_ + 4) = 0;
@@ -1539,11 +1539,11 @@ internal partial class Module1
 
     internal unsafe static Entity** FillEntityPointers(std.EntityList* this_, Entity** _Ptr, uint _Count, Entity** _Val)
     {
-        Entity** result = _Ptr;
-        for (uint num = _Count; num > 0; num--)
+        Entity** slot = _Ptr;
+        for (uint remaining = _Count; remaining > 0; remaining--)
         {
-            *(int*)result = *(int*)_Val;
-            result = (Entity**)((byte*)result + 4);
+            *(int*)slot = *(int*)_Val;
+            slot = (Entity**)((byte*)slot + 4);
         }
 
         return (Entity**)((int)(_Count * 4) + (byte*)_Ptr);
@@ -1556,28 +1556,28 @@ internal partial class Module1
 
     internal unsafe static Entity** MoveEntityRangeLeft(std.EntityList* this_, Entity** _First, Entity** _Last, Entity** _Ptr)
     {
-        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = (int)num * 4;
-        Entity** result = (Entity**)(num2 + (byte*)_Ptr);
-        if (num > 0)
+        uint count = (uint)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = (int)count * 4;
+        Entity** end = (Entity**)(byteCount + (byte*)_Ptr);
+        if (count > 0)
         {
-            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(_Ptr, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return result;
+        return end;
     }
 
     internal unsafe static Entity** MoveEntityRangeRight(Entity** _First, Entity** _Last, Entity** _Dest)
     {
-        int num = (int)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = num * 4;
-        Entity** ptr = (Entity**)((byte*)_Dest - num2);
-        if (num > 0)
+        int count = (int)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = count * 4;
+        Entity** start = (Entity**)((byte*)_Dest - byteCount);
+        if (count > 0)
         {
-            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(start, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return ptr;
+        return start;
     }
 
     internal unsafe static int SeekFileSafeB(_iobuf* f, long off, int whence)
@@ -1636,11 +1636,11 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void AddEngineScroll(GameEngine* this_, float amount)
     {
-        float num = amount + *(float*)((byte*)this_ + 20);
-        *(float*)((byte*)this_ + 20) = num;
+        float scroll = amount + *(float*)((byte*)this_ + 20);
+        *(float*)((byte*)this_ + 20) = scroll;
         // The upper clamp runs before the lower one. If the lower bound is ever above the upper
         // bound, the lower bound wins.
-        if (num > *(float*)((byte*)this_ + 24))
+        if (scroll > *(float*)((byte*)this_ + 24))
         {
             *(float*)((byte*)this_ + 20) = *(float*)((byte*)this_ + 24);
         }
@@ -1726,10 +1726,10 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void DestroyStarField(StarField* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 808));
-        if (num != 0)
+        uint bitmap = (uint)(*(int*)((byte*)this_ + 808));
+        if (bitmap != 0)
         {
-            destroy_bitmap((BITMAP*)num);
+            destroy_bitmap((BITMAP*)bitmap);
         }
     }
 
@@ -1739,22 +1739,22 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void DrawStarField(StarField* this_, BITMAP* dst)
     {
-        StarField* ptr = (StarField*)((byte*)this_ + 812);
-        StarField* ptr2 = (StarField*)((byte*)this_ + 8);
-        for (uint num = 100u; num > 0; num--)
+        byte* useBitmap = (byte*)this_ + 812;
+        byte* star = (byte*)this_ + 8;
+        for (uint remaining = 100u; remaining > 0; remaining--)
         {
-            if (*(byte*)ptr != 0)
+            if (*useBitmap != 0)
             {
-                draw_sprite(dst, (BITMAP*)*(int*)((byte*)this_ + 808), (int)*(float*)ptr2, (int)*(float*)((byte*)ptr2 + 4));
+                draw_sprite(dst, (BITMAP*)*(int*)((byte*)this_ + 808), (int)*(float*)star, (int)*(float*)(star + 4));
             }
             else
             {
                 // Without the sprite, a star is a filled rectangle from (x,y) to (x+1,y+1), which
                 // is 2×2 pixels in Allegro's inclusive rectfill.
-                rectfill(dst, (int)*(float*)ptr2, (int)*(float*)((byte*)ptr2 + 4), (int)(*(float*)ptr2 + 1.0), (int)(*(float*)((byte*)ptr2 + 4) + 1.0), makecol(35, 0, 133));
+                rectfill(dst, (int)*(float*)star, (int)*(float*)(star + 4), (int)(*(float*)star + 1.0), (int)(*(float*)(star + 4) + 1.0), makecol(35, 0, 133));
             }
 
-            ptr2 = (StarField*)((byte*)ptr2 + 8);
+            star += 8;
         }
     }
 
@@ -1770,14 +1770,14 @@ internal partial class Module1
 
     internal unsafe static uint GetStringCount(std.StringList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 28;
+            count = (*(int*)((byte*)this_ + 8) - (int)begin) / 28;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     /// <summary>
@@ -1786,13 +1786,13 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ClearStringList(std.StringList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            std.basic_string* ptr = (std.basic_string*)*(int*)((byte*)this_ + 8);
-            for (std.basic_string* ptr2 = (std.basic_string*)num; ptr2 != ptr; ptr2 = (std.basic_string*)((byte*)ptr2 + 28))
+            std.basic_string* end = (std.basic_string*)*(int*)((byte*)this_ + 8);
+            for (std.basic_string* entry = (std.basic_string*)begin; entry != end; entry = (std.basic_string*)((byte*)entry + 28))
             {
-                DestroyString(ptr2);
+                DestroyString(entry);
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -1805,9 +1805,9 @@ internal partial class Module1
 
     internal unsafe static void DestroyStringRange(std.StringList* this_, std.basic_string* _First, std.basic_string* _Last)
     {
-        for (std.basic_string* ptr = _First; ptr != _Last; ptr = (std.basic_string*)((byte*)ptr + 28))
+        for (std.basic_string* entry = _First; entry != _Last; entry = (std.basic_string*)((byte*)entry + 28))
         {
-            DestroyString(ptr);
+            DestroyString(entry);
         }
     }
 
@@ -1822,16 +1822,16 @@ internal partial class Module1
     /// </summary>
     internal unsafe static std.basic_string* MoveStringRangeBack(std.basic_string* _First, std.basic_string* _Last, std.basic_string* _Dest)
     {
-        std.basic_string* ptr = (std.basic_string*)((byte*)_Dest - ((byte*)_Last - (byte*)_First) / 28 * 28);
+        std.basic_string* start = (std.basic_string*)((byte*)_Dest - ((byte*)_Last - (byte*)_First) / 28 * 28);
         int offset = (int)((byte*)_Dest - (byte*)_Last);
-        std.basic_string* ptr2 = _Last;
-        while (ptr2 != _First)
+        std.basic_string* entry = _Last;
+        while (entry != _First)
         {
-            ptr2 = (std.basic_string*)((byte*)ptr2 - 28);
-            SwapStrings((std.basic_string*)((byte*)ptr2 + offset), ptr2);
+            entry = (std.basic_string*)((byte*)entry - 28);
+            SwapStrings((std.basic_string*)((byte*)entry + offset), entry);
         }
 
-        return ptr;
+        return start;
     }
 
     /// <summary>
@@ -1840,7 +1840,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ConstructStringAt(std.StringAllocator* this_, std.basic_string* _Ptr, std.basic_string* _Val)
     {
-        bool flag = false;
+        bool constructed = false;
         try
         {
             if (_Ptr != null)
@@ -1848,11 +1848,11 @@ internal partial class Module1
                 ConstructString(_Ptr, _Val);
             }
 
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
                 delete(_Ptr, _Ptr);
             }
@@ -1869,11 +1869,11 @@ internal partial class Module1
         // display of 80 over a real 70 lands on 56 and is clamped back to 70.
         if (*(float*)((byte*)this_ + 68) < *(float*)((byte*)this_ + 120))
         {
-            float num = (float)(*(float*)((byte*)this_ + 120) - deltaTime * 48.0);
-            *(float*)((byte*)this_ + 120) = num;
+            float displayed = (float)(*(float*)((byte*)this_ + 120) - deltaTime * 48.0);
+            *(float*)((byte*)this_ + 120) = displayed;
             // Clamping to the real value stops the display from overshooting and bouncing back on
             // the next frame.
-            if (num < *(float*)((byte*)this_ + 68))
+            if (displayed < *(float*)((byte*)this_ + 68))
             {
                 *(float*)((byte*)this_ + 120) = *(float*)((byte*)this_ + 68);
             }
@@ -1883,9 +1883,9 @@ internal partial class Module1
         // value in a frame, because after the first clamp the values are equal.
         if (*(float*)((byte*)this_ + 68) > *(float*)((byte*)this_ + 120))
         {
-            float num2 = (float)(deltaTime * 48.0 + *(float*)((byte*)this_ + 120));
-            *(float*)((byte*)this_ + 120) = num2;
-            if (num2 > *(float*)((byte*)this_ + 68))
+            float displayed = (float)(deltaTime * 48.0 + *(float*)((byte*)this_ + 120));
+            *(float*)((byte*)this_ + 120) = displayed;
+            if (displayed > *(float*)((byte*)this_ + 68))
             {
                 *(float*)((byte*)this_ + 120) = *(float*)((byte*)this_ + 68);
             }
@@ -1906,10 +1906,10 @@ internal partial class Module1
 
     internal unsafe static void ClearStreamList(std.StreamList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            delete((void*)num);
+            delete((void*)begin);
         }
 
         *(int*)((byte*)this_ + 4) = 0;
@@ -1922,22 +1922,22 @@ internal partial class Module1
     /// </summary>
     internal unsafe static uint GetStreamCount(std.StreamList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 3;
+            count = *(int*)((byte*)this_ + 8) - (int)begin >> 3;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static void ClearSubMapList(std.SubMapList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            delete((void*)num);
+            delete((void*)begin);
         }
 
         *(int*)((byte*)this_ + 4) = 0;
@@ -1947,23 +1947,23 @@ internal partial class Module1
 
     internal unsafe static uint GetSubMapCount(std.SubMapList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+            count = *(int*)((byte*)this_ + 8) - (int)begin >> 2;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static SubMap** FillSubMapPointers(std.SubMapList* this_, SubMap** _Ptr, uint _Count, SubMap** _Val)
     {
-        SubMap** result = _Ptr;
-        for (uint num = _Count; num > 0; num--)
+        SubMap** slot = _Ptr;
+        for (uint remaining = _Count; remaining > 0; remaining--)
         {
-            *(int*)result = *(int*)_Val;
-            result = (SubMap**)((byte*)result + 4);
+            *(int*)slot = *(int*)_Val;
+            slot = (SubMap**)((byte*)slot + 4);
         }
 
         return (SubMap**)((int)(_Count * 4) + (byte*)_Ptr);
@@ -1981,28 +1981,28 @@ internal partial class Module1
 
     internal unsafe static SubMap** MoveSubMapRangeLeft(std.SubMapList* this_, SubMap** _First, SubMap** _Last, SubMap** _Ptr)
     {
-        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = (int)num * 4;
-        SubMap** result = (SubMap**)(num2 + (byte*)_Ptr);
-        if (num > 0)
+        uint count = (uint)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = (int)count * 4;
+        SubMap** end = (SubMap**)(byteCount + (byte*)_Ptr);
+        if (count > 0)
         {
-            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(_Ptr, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return result;
+        return end;
     }
 
     internal unsafe static SubMap** MoveSubMapRangeRight(SubMap** _First, SubMap** _Last, SubMap** _Dest)
     {
-        int num = (int)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = num * 4;
-        SubMap** ptr = (SubMap**)((byte*)_Dest - num2);
-        if (num > 0)
+        int count = (int)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = count * 4;
+        SubMap** start = (SubMap**)((byte*)_Dest - byteCount);
+        if (count > 0)
         {
-            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(start, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return ptr;
+        return start;
     }
 
     internal unsafe static int SeekFileSafeF(_iobuf* f, long off, int whence)
@@ -2165,18 +2165,18 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void DrawSpriteAt(Sprite* this_, BITMAP* dst, int x, int y)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 36));
-        if (num != 0)
+        uint bitmaps = (uint)(*(int*)((byte*)this_ + 36));
+        if (bitmaps != 0)
         {
-            uint num2 = (uint)(*(int*)((byte*)this_ + 60));
-            if (num2 != 0)
+            uint animation = (uint)(*(int*)((byte*)this_ + 60));
+            if (animation != 0)
             {
-                DrawAnimationFrame((Animation*)num2, (std.BitmapList*)num, dst, x, y);
+                DrawAnimationFrame((Animation*)animation, (std.BitmapList*)bitmaps, dst, x, y);
             }
-            else if (*(int*)GetBitmapSlotAt((std.BitmapList*)num, 0u) != 0)
+            else if (*(int*)GetBitmapSlotAt((std.BitmapList*)bitmaps, 0u) != 0)
             {
-                BITMAP** ptr = GetBitmapSlotAt((std.BitmapList*)*(int*)((byte*)this_ + 36), 0u);
-                draw_sprite(dst, (BITMAP*)*(int*)ptr, x, y);
+                BITMAP** slot = GetBitmapSlotAt((std.BitmapList*)*(int*)((byte*)this_ + 36), 0u);
+                draw_sprite(dst, (BITMAP*)*(int*)slot, x, y);
             }
         }
     }
@@ -2204,22 +2204,22 @@ internal partial class Module1
     /// </summary>
     internal unsafe static AnimFrame* GetAnimationFrameAt(Animation* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num == 0 || (*(int*)((byte*)this_ + 8) - (int)num) / 48 == 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin == 0 || (*(int*)((byte*)this_ + 8) - (int)begin) / 48 == 0)
         {
             return null;
         }
 
-        uint num3 = (uint)(*(int*)((byte*)this_ + 52));
-        int num4 = (*(int*)((byte*)this_ + 8) - (int)num) / 48;
+        uint index = (uint)(*(int*)((byte*)this_ + 52));
+        int count = (*(int*)((byte*)this_ + 8) - (int)begin) / 48;
         // An index at or past the frame count goes to the invalid-parameter handler, so the index
         // must be reset whenever frames are removed.
-        if (num3 >= (uint)num4)
+        if (index >= (uint)count)
         {
             _invalid_parameter_noinfo();
         }
 
-        return (AnimFrame*)((int)(num3 * 48) + *(int*)((byte*)this_ + 4));
+        return (AnimFrame*)((int)(index * 48) + *(int*)((byte*)this_ + 4));
     }
 
     internal unsafe static void ReleaseAnimFrameList(std.AnimFrameList* this_)
@@ -2236,83 +2236,83 @@ internal partial class Module1
     {
         if (this_ != _Right)
         {
-            uint num = (uint)(*(int*)((byte*)_Right + 4));
-            int num2 = 0;
-            int num3 = 0;
-            if (num != 0)
+            uint rightBegin = (uint)(*(int*)((byte*)_Right + 4));
+            int rightCount = 0;
+            int rightEnd = 0;
+            if (rightBegin != 0)
             {
-                num3 = *(int*)((byte*)_Right + 8);
-                num2 = (num3 - (int)num) / 48;
+                rightEnd = *(int*)((byte*)_Right + 8);
+                rightCount = (rightEnd - (int)rightBegin) / 48;
             }
 
             // An empty right-hand list just clears this one.
-            if (num2 == 0)
+            if (rightCount == 0)
             {
                 EraseAnimFrames(this_);
             }
             else
             {
-                uint num5 = (uint)(*(int*)((byte*)this_ + 4));
-                int num6;
-                if (num5 == 0)
+                uint begin = (uint)(*(int*)((byte*)this_ + 4));
+                int count;
+                if (begin == 0)
                 {
-                    num6 = 0;
+                    count = 0;
                 }
                 else
                 {
-                    num6 = (*(int*)((byte*)this_ + 8) - (int)num5) / 48;
+                    count = (*(int*)((byte*)this_ + 8) - (int)begin) / 48;
                 }
 
-                if ((uint)num2 <= (uint)num6)
+                if ((uint)rightCount <= (uint)count)
                 {
                     // When the source has no more frames than this list, it copies over the front
                     // and destroys the leftover tail. End is then reset to begin + source
                     // count·48.
-                    AnimFrame* ptr = CopyAnimFrames((AnimFrame*)num, (AnimFrame*)num3, (AnimFrame*)num5);
-                    ReleaseAnimFrameRange(this_, ptr, (AnimFrame*)*(int*)((byte*)this_ + 8));
-                    uint num7 = (uint)(*(int*)((byte*)_Right + 4));
-                    int num8;
-                    if (num7 == 0)
+                    AnimFrame* copiedEnd = CopyAnimFrames((AnimFrame*)rightBegin, (AnimFrame*)rightEnd, (AnimFrame*)begin);
+                    ReleaseAnimFrameRange(this_, copiedEnd, (AnimFrame*)*(int*)((byte*)this_ + 8));
+                    uint rightBeginAfterCopy = (uint)(*(int*)((byte*)_Right + 4));
+                    int rightCountAfterCopy;
+                    if (rightBeginAfterCopy == 0)
                     {
-                        num8 = 0;
+                        rightCountAfterCopy = 0;
                     }
                     else
                     {
-                        num8 = (*(int*)((byte*)_Right + 8) - (int)num7) / 48;
+                        rightCountAfterCopy = (*(int*)((byte*)_Right + 8) - (int)rightBeginAfterCopy) / 48;
                     }
 
-                    *(int*)((byte*)this_ + 8) = num8 * 48 + *(int*)((byte*)this_ + 4);
+                    *(int*)((byte*)this_ + 8) = rightCountAfterCopy * 48 + *(int*)((byte*)this_ + 4);
                 }
                 else
                 {
-                    int num10;
-                    if (num5 == 0)
+                    int capacity;
+                    if (begin == 0)
                     {
-                        num10 = 0;
+                        capacity = 0;
                     }
                     else
                     {
                         // Capacity is measured from the pointer at +12 rather than the end
                         // pointer, so spare room is reused without reallocating.
-                        num10 = (*(int*)((byte*)this_ + 12) - (int)num5) / 48;
+                        capacity = (*(int*)((byte*)this_ + 12) - (int)begin) / 48;
                     }
 
-                    if ((uint)num2 <= (uint)num10)
+                    if ((uint)rightCount <= (uint)capacity)
                     {
                         // Copies the first count frames over the live ones and constructs the rest
                         // in the spare capacity. End is set to the end of the constructed tail.
-                        AnimFrame* ptr2 = (AnimFrame*)(GetAnimFrameCount(this_) * 48 + num);
-                        CopyAnimFrames((AnimFrame*)num, ptr2, (AnimFrame*)num5);
-                        *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies(this_, ptr2, (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 8));
+                        AnimFrame* rightTail = (AnimFrame*)(GetAnimFrameCount(this_) * 48 + rightBegin);
+                        CopyAnimFrames((AnimFrame*)rightBegin, rightTail, (AnimFrame*)begin);
+                        *(int*)((byte*)this_ + 8) = (int)ConstructAnimFrameCopies(this_, rightTail, (AnimFrame*)*(int*)((byte*)_Right + 8), (AnimFrame*)*(int*)((byte*)this_ + 8));
                     }
                     else
                     {
-                        if (num5 != 0)
+                        if (begin != 0)
                         {
                             // Without enough room, the old frames are destroyed and freed before
                             // reserving space for the source count. ReserveAnimFrames itself
                             // clears the pointers.
-                            ReleaseAnimFrameRange(this_, (AnimFrame*)num5, (AnimFrame*)*(int*)((byte*)this_ + 8));
+                            ReleaseAnimFrameRange(this_, (AnimFrame*)begin, (AnimFrame*)*(int*)((byte*)this_ + 8));
                             delete((void*)*(int*)((byte*)this_ + 4));
                         }
 
@@ -2330,14 +2330,14 @@ internal partial class Module1
 
     internal unsafe static uint GetAnimFrameCount(std.AnimFrameList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 48;
+            count = (*(int*)((byte*)this_ + 8) - (int)begin) / 48;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static void ReleaseAnimSet(std.AnimationList* this_)
@@ -2347,20 +2347,20 @@ internal partial class Module1
 
     internal unsafe static uint GetAnimSetCount(std.AnimationList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = (*(int*)((byte*)this_ + 8) - (int)num) / 60;
+            count = (*(int*)((byte*)this_ + 8) - (int)begin) / 60;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     internal unsafe static Animation* GetAnimationAt(std.AnimationList* this_, uint _Pos)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)num) / 60))
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin == 0 || _Pos >= (uint)((*(int*)((byte*)this_ + 8) - (int)begin) / 60))
         {
             _invalid_parameter_noinfo();
         }
@@ -2370,14 +2370,14 @@ internal partial class Module1
 
     internal unsafe static uint GetBitmapListCount(std.BitmapList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        int num2 = 0;
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        int count = 0;
+        if (begin != 0)
         {
-            num2 = *(int*)((byte*)this_ + 8) - (int)num >> 2;
+            count = *(int*)((byte*)this_ + 8) - (int)begin >> 2;
         }
 
-        return (uint)num2;
+        return (uint)count;
     }
 
     /// <summary>
@@ -2386,8 +2386,8 @@ internal partial class Module1
     /// </summary>
     internal unsafe static BITMAP** GetBitmapSlotAt(std.BitmapList* this_, uint _Pos)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)num >> 2))
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin == 0 || _Pos >= (uint)(*(int*)((byte*)this_ + 8) - (int)begin >> 2))
         {
             _invalid_parameter_noinfo();
         }
@@ -2417,30 +2417,30 @@ internal partial class Module1
             ThrowAnimFramesTooLong();
         }
 
-        AnimFrame* ptr = AllocateAnimFrames((std.AnimFrameAllocator*)this_, _Capacity);
-        *(int*)((byte*)this_ + 4) = (int)ptr;
-        *(int*)((byte*)this_ + 8) = (int)ptr;
-        *(int*)((byte*)this_ + 12) = (int)((int)_Capacity * 48 + (byte*)ptr);
+        AnimFrame* frames = AllocateAnimFrames((std.AnimFrameAllocator*)this_, _Capacity);
+        *(int*)((byte*)this_ + 4) = (int)frames;
+        *(int*)((byte*)this_ + 8) = (int)frames;
+        *(int*)((byte*)this_ + 12) = (int)((int)_Capacity * 48 + (byte*)frames);
         return true;
     }
 
     internal unsafe static void ReleaseAnimFrameRange(std.AnimFrameList* this_, AnimFrame* _First, AnimFrame* _Last)
     {
-        for (AnimFrame* ptr = _First; ptr != _Last; ptr = (AnimFrame*)((byte*)ptr + 48))
+        for (AnimFrame* entry = _First; entry != _Last; entry = (AnimFrame*)((byte*)entry + 48))
         {
-            DestroyString((std.basic_string*)((byte*)ptr + 20));
+            DestroyString((std.basic_string*)((byte*)entry + 20));
         }
     }
 
     internal unsafe static void ClearAnimFrames(std.AnimFrameList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
-            for (AnimFrame* ptr2 = (AnimFrame*)num; ptr2 != ptr; ptr2 = (AnimFrame*)((byte*)ptr2 + 48))
+            AnimFrame* end = (AnimFrame*)*(int*)((byte*)this_ + 8);
+            for (AnimFrame* entry = (AnimFrame*)begin; entry != end; entry = (AnimFrame*)((byte*)entry + 48))
             {
-                DestroyString((std.basic_string*)((byte*)ptr2 + 20));
+                DestroyString((std.basic_string*)((byte*)entry + 20));
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -2462,13 +2462,13 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ClearAnimationList(std.AnimationList* this_)
     {
-        uint num = (uint)(*(int*)((byte*)this_ + 4));
-        if (num != 0)
+        uint begin = (uint)(*(int*)((byte*)this_ + 4));
+        if (begin != 0)
         {
-            Animation* ptr = (Animation*)*(int*)((byte*)this_ + 8);
-            for (Animation* ptr2 = (Animation*)num; ptr2 != ptr; ptr2 = (Animation*)((byte*)ptr2 + 60))
+            Animation* end = (Animation*)*(int*)((byte*)this_ + 8);
+            for (Animation* entry = (Animation*)begin; entry != end; entry = (Animation*)((byte*)entry + 60))
             {
-                DestroyAnimationAt((std.AnimationAllocator*)this_, ptr2);
+                DestroyAnimationAt((std.AnimationAllocator*)this_, entry);
             }
 
             delete((void*)*(int*)((byte*)this_ + 4));
@@ -2481,11 +2481,11 @@ internal partial class Module1
 
     internal unsafe static BITMAP** FillBitmapPointers(std.BitmapList* this_, BITMAP** _Ptr, uint _Count, BITMAP** _Val)
     {
-        BITMAP** result = _Ptr;
-        for (uint num = _Count; num > 0; num--)
+        BITMAP** slot = _Ptr;
+        for (uint remaining = _Count; remaining > 0; remaining--)
         {
-            *(int*)result = *(int*)_Val;
-            result = (BITMAP**)((byte*)result + 4);
+            *(int*)slot = *(int*)_Val;
+            slot = (BITMAP**)((byte*)slot + 4);
         }
 
         return (BITMAP**)((int)(_Count * 4) + (byte*)_Ptr);
@@ -2497,37 +2497,37 @@ internal partial class Module1
     /// </summary>
     internal unsafe static std.AnimFrameIterator* GetAnimFrameIterator(std.AnimFrameList* this_, std.AnimFrameIterator* _result)
     {
-        AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 4);
+        AnimFrame* position = (AnimFrame*)*(int*)((byte*)this_ + 4);
         *(int*)_result = 0;
-        if ((uint)ptr > (uint)(*(int*)((byte*)this_ + 8)))
+        if ((uint)position > (uint)(*(int*)((byte*)this_ + 8)))
         {
             _invalid_parameter_noinfo();
         }
 
         *(int*)_result = (int)this_;
-        *(int*)((byte*)_result + 4) = (int)ptr;
+        *(int*)((byte*)_result + 4) = (int)position;
         return _result;
     }
 
     internal unsafe static std.AnimFrameIterator* GetAnimFrameIteratorReverse(std.AnimFrameList* this_, std.AnimFrameIterator* _result)
     {
-        AnimFrame* ptr = (AnimFrame*)*(int*)((byte*)this_ + 8);
+        AnimFrame* position = (AnimFrame*)*(int*)((byte*)this_ + 8);
         *(int*)_result = 0;
-        if ((uint)(*(int*)((byte*)this_ + 4)) > (uint)ptr)
+        if ((uint)(*(int*)((byte*)this_ + 4)) > (uint)position)
         {
             _invalid_parameter_noinfo();
         }
 
         *(int*)_result = (int)this_;
-        *(int*)((byte*)_result + 4) = (int)ptr;
+        *(int*)((byte*)_result + 4) = (int)position;
         return _result;
     }
 
     internal unsafe static void DestroyAnimationRange(std.AnimationList* this_, Animation* _First, Animation* _Last)
     {
-        for (Animation* ptr = _First; ptr != _Last; ptr = (Animation*)((byte*)ptr + 60))
+        for (Animation* entry = _First; entry != _Last; entry = (Animation*)((byte*)entry + 60))
         {
-            DestroyAnimationAt((std.AnimationAllocator*)this_, ptr);
+            DestroyAnimationAt((std.AnimationAllocator*)this_, entry);
         }
     }
 
@@ -2560,28 +2560,28 @@ internal partial class Module1
 
     internal unsafe static BITMAP** MoveBitmapRangeLeft(std.BitmapList* this_, BITMAP** _First, BITMAP** _Last, BITMAP** _Ptr)
     {
-        uint num = (uint)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = (int)num * 4;
-        BITMAP** result = (BITMAP**)(num2 + (byte*)_Ptr);
-        if (num > 0)
+        uint count = (uint)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = (int)count * 4;
+        BITMAP** end = (BITMAP**)(byteCount + (byte*)_Ptr);
+        if (count > 0)
         {
-            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(_Ptr, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return result;
+        return end;
     }
 
     internal unsafe static BITMAP** MoveBitmapRangeRight(BITMAP** _First, BITMAP** _Last, BITMAP** _Dest)
     {
-        int num = (int)((byte*)_Last - (byte*)_First >> 2);
-        int num2 = num * 4;
-        BITMAP** ptr = (BITMAP**)((byte*)_Dest - num2);
-        if (num > 0)
+        int count = (int)((byte*)_Last - (byte*)_First >> 2);
+        int byteCount = count * 4;
+        BITMAP** start = (BITMAP**)((byte*)_Dest - byteCount);
+        if (count > 0)
         {
-            memmove_s(ptr, (uint)num2, _First, (uint)num2);
+            memmove_s(start, (uint)byteCount, _First, (uint)byteCount);
         }
 
-        return ptr;
+        return start;
     }
 
     /// <summary>
@@ -2632,7 +2632,7 @@ internal partial class Module1
 
     internal unsafe static void ConstructAnimFrameAt(std.AnimFrameAllocator* this_, AnimFrame* _Ptr, AnimFrame* _Val)
     {
-        bool flag = false;
+        bool constructed = false;
         try
         {
             if (_Ptr != null)
@@ -2640,11 +2640,11 @@ internal partial class Module1
                 MoveAssignAnimFrame(_Ptr, _Val);
             }
 
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
                 delete(_Ptr, _Ptr);
             }
@@ -2658,7 +2658,7 @@ internal partial class Module1
 
     internal unsafe static void ConstructAnimationAt(std.AnimationAllocator* this_, Animation* _Ptr, Animation* _Val)
     {
-        bool flag = false;
+        bool constructed = false;
         try
         {
             if (_Ptr != null)
@@ -2666,11 +2666,11 @@ internal partial class Module1
                 ConstructAnimationCopy(_Ptr, _Val);
             }
 
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
                 delete(_Ptr, _Ptr);
             }
@@ -2777,31 +2777,31 @@ internal partial class Module1
         // Tile indices start at byte 4 and are stored column by column. Moving one row down adds 1
         // byte and moving one column right adds 24 bytes, so a tile at (col 2, row 5) sits at 4 +
         // 2·24 + 5 = 57.
-        SubMap* ptr = (SubMap*)((byte*)this_ + 4);
-        int num = dstY;
+        byte* rowTiles = (byte*)this_ + 4;
+        int rowY = dstY;
         // The outer loop walks the 24 rows and the inner loop walks 16 tiles per row. The counters
         // count down, so the row and column totals are fixed.
-        for (uint num2 = 24u; num2 > 0; num2--)
+        for (uint rowsLeft = 24u; rowsLeft > 0; rowsLeft--)
         {
-            int num3 = dstX;
-            SubMap* ptr2 = ptr;
-            uint num4 = 16u;
+            int tileX = dstX;
+            byte* tile = rowTiles;
+            uint columnsLeft = 16u;
             while (true)
             {
                 // The tile byte is read as signed and selects an 8-byte slot in the tile table at
                 // offset 392. Index 3, for example, reads the bitmap pointer at 392 + 24 = 416.
-                draw_sprite(dst, (BITMAP*)*(int*)(*(sbyte*)ptr2 * 8 + (byte*)this_ + 392), num3, num);
-                num3 += 32;
-                ptr2 = (SubMap*)((byte*)ptr2 + 24);
-                num4--;
-                if (num4 <= 0)
+                draw_sprite(dst, (BITMAP*)*(int*)(*(sbyte*)tile * 8 + (byte*)this_ + 392), tileX, rowY);
+                tileX += 32;
+                tile += 24;
+                columnsLeft--;
+                if (columnsLeft <= 0)
                 {
                     break;
                 }
             }
 
-            num += 32;
-            ptr = (SubMap*)((byte*)ptr + 1);
+            rowY += 32;
+            rowTiles++;
         }
     }
 }
