@@ -1169,7 +1169,7 @@ internal partial class Module1
                 result = null;
             }
 
-            // The flag is set only after the constructor returns. If the constructor throws, the
+            // constructed is set only after the constructor returns. If the constructor throws, the
             // finally block frees the raw block so it does not leak, and the exception keeps
             // going.
             constructed = true;
@@ -1706,13 +1706,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Always empties the table. Bit 0 of the flag also frees the table itself, so a table embedded
+    /// Always empties the table. Bit 0 of flags also frees the table itself, so a table embedded
     /// in another object must be destroyed with that bit clear.
     /// </summary>
-    internal unsafe static void* DestroyCreationTable(CreationTable* this_, uint __unnamed001)
+    internal unsafe static void* DestroyCreationTable(CreationTable* this_, uint flags)
     {
         ClearEnemyCreationList((std.EnemyCreationList*)this_);
-        if ((__unnamed001 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(this_);
         }
@@ -1835,7 +1835,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// A null slot is skipped and the flag still marks success. On a throw, the placement delete in
+    /// A null slot is skipped and constructed still marks success. On a throw, the placement delete in
     /// the finally block does nothing, because that overload is empty.
     /// </summary>
     internal unsafe static void ConstructStringAt(std.StringAllocator* this_, std.basic_string* _Ptr, std.basic_string* _Val)

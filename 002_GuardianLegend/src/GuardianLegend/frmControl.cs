@@ -188,7 +188,7 @@ namespace GuardianLegend
             }
 
             ReleaseSubMap();
-            subMap = (SubMap*)Module1.@new(904u);
+            subMap = (SubMap*)Module1.@new((uint)sizeof(SubMap));
             *(int*)subMap = (int)bg;
             for (int y = 0; y < 24; ++y)
             {
